@@ -195,6 +195,8 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                         grvEasyXLSGrid.PageIndex = isPageNo;
                     }
 
+                    try
+                    {
                     int rightCell_Col, rightCell_Row;
 
                     int leftCell_Col = EasyXLS.Util.FormulaParser.get2DCellElements(leftCornerReference)[0];
@@ -209,8 +211,6 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                     gridData.SheetNumber = sheetNumber;
                     gridData.FilePath = filePath;
                     gridData.ShowOnlyPopulated = cbShowPopulated.Checked;
-                    try
-                    {
                         EasyXLS.ExcelDocument objExcel = gridData.getExcelDocument(filePath);
 
                         if (objExcel != null)
@@ -422,6 +422,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
 
                     // Make the above controls visible here
                     grvEasyXLSGrid.Visible = true;
+                    divScroll.Visible = true;
                     divPager.Visible = true;
                     lblErrorURL.Visible = false;
 
