@@ -11,7 +11,6 @@ using EasyXLS.Util;
 using EasyXLS.PivotTables;
 using EasyXLS.Themes;
 using System.Drawing;
-using System.Linq;
 
 namespace EasyXLSDemoApp.EasyXLSData
 {
@@ -1204,8 +1203,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                             }
 
                                             // add style for the cell
-                                            // Mono's style parser refuses a property given twice: the last one stands, as in .NET
-                                            grRow.Cells[cIndex].Attributes["Style"] = string.Join(";", cmStyle.Split(';').Where(p => p.Contains(":")).GroupBy(p => p.Split(':')[0].Trim().ToLower()).Select(g => g.Last()));
+                                            grRow.Cells[cIndex].Attributes["Style"] = EasyXLSGridBorder.RemoveRepeatedStyles(cmStyle);
                                         }
                                     }
                                 }

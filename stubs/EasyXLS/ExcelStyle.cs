@@ -92,7 +92,7 @@ namespace EasyXLS
             result._format = style.GetDataFormatString() ?? "General";
             IFont font = style.GetFont(workbook);
             result._font = font.FontName;
-            result._fontSize = (int)Math.Round(font.FontHeightInPoints);
+            result._fontSize = FontSize(workbook, font);
             result._foreground = ColorRef.OfFont(workbook, font);
             result._bold = font.IsBold;
             result._italic = font.IsItalic;
@@ -144,6 +144,15 @@ namespace EasyXLS
                 result.PatternColor = fill;
             }
             return result;
+        }
+
+        /// <summary>The font's size in points; the workbook's default where an .xlsx font names none.</summary>
+        internal static int FontSize(IWorkbook workbook, IFont font)
+        {
+            XSSFFont xlsxFont = font as XSSFFont;
+            if (xlsxFont != null && xlsxFont.GetCTFont().sizeOfSzArray() == 0 && font.Index != 0)
+                return FontSize(workbook, workbook.GetFontAt(0));
+            return (int)Math.Round(font.FontHeightInPoints);
         }
 
         internal static int Underline(FontUnderlineType underline)
@@ -278,7 +287,7 @@ namespace EasyXLS
             ColorRef color = ColorRef.OfFont(workbook, font);
             return new RichText
             {
-                Text = text, Font = font.FontName, Size = (int)Math.Round(font.FontHeightInPoints),
+                Text = text, Font = font.FontName, Size = ExcelStyle.FontSize(workbook, font),
                 Color = color.Theme != null ? color.Theme.getColorForTheme(ExcelTheme.Of(workbook)) : color.Color,
                 Bold = font.IsBold, Italic = font.IsItalic, Strike = font.IsStrikeout, Underline = ExcelStyle.Underline(font.Underline)
             };

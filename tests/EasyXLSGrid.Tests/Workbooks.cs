@@ -71,5 +71,92 @@ namespace EasyXLSGrid.Tests
             for (int i = 0; i < count; i++) Cell(sheet, i, 0).SetCellValue("row " + (i + 1));
             return Save(workbook);
         }
+    
+        private static ICellStyle Style(IWorkbook workbook, Action<ICellStyle, IFont> set)
+        {
+            ICellStyle style = workbook.CreateCellStyle();
+            IFont font = workbook.CreateFont();
+            font.FontName = "Arial";
+            font.FontHeightInPoints = 10;
+            set(style, font);
+            style.SetFont(font);
+            return style;
+        }
+
+        /// <summary>
+        /// A sheet of cell looks: fonts, colours (a theme colour with tint in .xlsx), a fill, each border style,
+        /// alignment and wrapping, a 2 x 3 merged range, a comment and a rich-text cell.
+        /// </summary>
+        public static string Appearance(bool xlsx)
+        {
+            IWorkbook workbook = Create(xlsx);
+            ISheet sheet = workbook.CreateSheet("Look");
+            Cell(sheet, 0, 0).SetCellValue("font");
+            Cell(sheet, 0, 0).CellStyle = Style(workbook, (style, font) =>
+            {
+                font.FontName = "Courier New"; font.FontHeightInPoints = 14; font.IsBold = true; font.IsItalic = true;
+                font.Underline = FontUnderlineType.Single; font.Color = IndexedColors.Red.Index;
+            });
+            Cell(sheet, 0, 1).SetCellValue("strike");
+            Cell(sheet, 0, 1).CellStyle = Style(workbook, (style, font) => font.IsStrikeout = true);
+            Cell(sheet, 0, 2).SetCellValue("fill");
+            Cell(sheet, 0, 2).CellStyle = Style(workbook, (style, font) =>
+            {
+                style.FillPattern = FillPattern.SolidForeground; style.FillForegroundColor = IndexedColors.Yellow.Index;
+            });
+            Cell(sheet, 0, 3).SetCellValue("wrapped centred text");
+            Cell(sheet, 0, 3).CellStyle = Style(workbook, (style, font) =>
+            {
+                style.WrapText = true; style.Alignment = HorizontalAlignment.Center; style.VerticalAlignment = VerticalAlignment.Top;
+            });
+            if (xlsx)
+            {
+                XSSFCellStyle themed = (XSSFCellStyle)Style(workbook, (style, font) => { });
+                XSSFFont themeFont = (XSSFFont)workbook.CreateFont();
+                themeFont.SetThemeColor(4);
+                themeFont.GetCTFont().GetColorArray(0).tint = 0.4;
+                themeFont.GetCTFont().GetColorArray(0).tintSpecified = true;
+                themeFont.SetScheme(FontScheme.MINOR);
+                themed.SetFont(themeFont);
+                Cell(sheet, 0, 4).SetCellValue("theme");
+                Cell(sheet, 0, 4).CellStyle = themed;
+            }
+            BorderStyle[] borders = (BorderStyle[])Enum.GetValues(typeof(BorderStyle));
+            for (int i = 1; i < borders.Length; i++)
+            {
+                BorderStyle border = borders[i];
+                Cell(sheet, 2 * i, 1).SetCellValue(border.ToString());
+                Cell(sheet, 2 * i, 1).CellStyle = Style(workbook, (style, font) =>
+                {
+                    style.BorderLeft = style.BorderRight = style.BorderTop = style.BorderBottom = border;
+                    style.LeftBorderColor = style.RightBorderColor = style.TopBorderColor = style.BottomBorderColor = IndexedColors.Blue.Index;
+                });
+            }
+            Cell(sheet, 30, 0).SetCellValue("merged");
+            sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(30, 31, 0, 2));
+            IDrawing drawing = sheet.CreateDrawingPatriarch();
+            IComment comment = drawing.CreateCellComment(workbook.GetCreationHelper().CreateClientAnchor());
+            comment.String = workbook.GetCreationHelper().CreateRichTextString("a note");
+            Cell(sheet, 33, 0).SetCellValue("commented");
+            Cell(sheet, 33, 0).CellComment = comment;
+            IRichTextString rich = workbook.GetCreationHelper().CreateRichTextString("red blue");
+            IFont red = workbook.CreateFont(), blue = workbook.CreateFont();
+            red.Color = IndexedColors.Red.Index;
+            blue.Color = IndexedColors.Blue.Index;
+            blue.IsBold = true;
+            rich.ApplyFont(0, 3, red);
+            rich.ApplyFont(4, 8, blue);
+            Cell(sheet, 34, 0).SetCellValue(rich);
+            for (int column = 0; column < 2; column++)
+            {
+                Cell(sheet, 36, column).SetCellValue("filled " + column);
+                Cell(sheet, 36, column).CellStyle = Style(workbook, (style, font) =>
+                {
+                    style.FillPattern = FillPattern.SolidForeground; style.FillForegroundColor = IndexedColors.LightGreen.Index;
+                    style.BorderRight = style.BorderBottom = BorderStyle.Thin;
+                });
+            }
+            return Save(workbook);
+        }
     }
 }

@@ -5,6 +5,7 @@ using EasyXLS;
 using System.Data;
 using System.Web.UI;
 using System.Drawing;
+using System.Linq;
 
 namespace EasyXLSDemoApp.EasyXLSData
 {
@@ -46,6 +47,16 @@ namespace EasyXLSDemoApp.EasyXLSData
             }
 
             return currentColor;
+        }
+
+        /// <summary>
+        /// Mono's style parser refuses a CSS property given twice: the last one stands, as in the browser.
+        /// </summary>
+        /// <param name="style">the cell's style, as the grid builds it.</param>
+        /// <returns>the style with each property once.</returns>
+        public static String RemoveRepeatedStyles(String style)
+        {
+            return String.Join(";", style.Split(';').Where(p => p.Contains(":")).GroupBy(p => p.Split(':')[0].Trim().ToLower()).Select(g => g.Last())) + ";";
         }
 
         private static String GetTheBorderStyle(int styleBorder, String placement)
@@ -154,7 +165,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                        "border-right-style:" +
                                         "1px" +
                                         ";";
-                                    grRow.Cells[cellIdx - 1].Attributes["style"] = style1;
+                                    grRow.Cells[cellIdx - 1].Attributes["style"] = RemoveRepeatedStyles(style1);
                                 }
                             }
                         }
@@ -195,7 +206,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                         "border-bottom-style:" +
                                                         "1px" +
                                                         ";";
-                                                    grvXLS.Rows[rowNo - 1].Cells[cellIdx].Attributes["style"] = style1;
+                                                    grvXLS.Rows[rowNo - 1].Cells[cellIdx].Attributes["style"] = RemoveRepeatedStyles(style1);
                                                 }
                                             }
                                         }
@@ -347,7 +358,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                         "border-bottom-style:" +
                                                         "1px" +
                                                         ";";
-                                                    grvXLS.Rows[rowNo - 1].Cells[cellIdx + mergeCellsNo - thisMergeCol].Attributes["style"] = style1;
+                                                    grvXLS.Rows[rowNo - 1].Cells[cellIdx + mergeCellsNo - thisMergeCol].Attributes["style"] = RemoveRepeatedStyles(style1);
                                                 }
                                                 else
                                                 {
@@ -357,7 +368,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                         "border-bottom-style:" +
                                                         "1px" +
                                                         ";";
-                                                grvXLS.Rows[rowNo - 1].Cells[cellIdx].Attributes["style"] = style1;
+                                                grvXLS.Rows[rowNo - 1].Cells[cellIdx].Attributes["style"] = RemoveRepeatedStyles(style1);
                                                 }
 
 
@@ -394,7 +405,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                "border-right-style:" +
                                                 "1px" +
                                                 ";";
-                                            grRow.Cells[cellIdx - 1].Attributes["style"] = style1;
+                                            grRow.Cells[cellIdx - 1].Attributes["style"] = RemoveRepeatedStyles(style1);
                                         }
                                     }
                                 }
@@ -543,7 +554,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                "border-right-style:" +
                                 rightBorderStyle +
                                 ";";
-                            grRow.Cells[colIdx].Attributes["style"] = style1;
+                            grRow.Cells[colIdx].Attributes["style"] = RemoveRepeatedStyles(style1);
                         }
                     }
 
@@ -563,7 +574,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                            rightBorderStyle + ";";
                         if (colIdx < grvXLS.Columns.Count)
                         {
-                            grRow.Cells[colIdx].Attributes["style"] = style1;
+                            grRow.Cells[colIdx].Attributes["style"] = RemoveRepeatedStyles(style1);
                         }
                     }
                 }
@@ -624,7 +635,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                     {
                                         if (calcCol < gridView.Rows[rowNo].Cells.Count)
                                         {
-                                            gridView.Rows[rowNo].Cells[calcCol].Attributes["style"] = style1;
+                                            gridView.Rows[rowNo].Cells[calcCol].Attributes["style"] = RemoveRepeatedStyles(style1);
                                         }
                                     }
                                 }
@@ -654,7 +665,7 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                                         if (calcCol + h < gridView.Rows[rowNo].Cells.Count)
                                         {
-                                            gridView.Rows[rowNo].Cells[calcCol + h].Attributes["style"] = style1;
+                                            gridView.Rows[rowNo].Cells[calcCol + h].Attributes["style"] = RemoveRepeatedStyles(style1);
                                         }
                                     }
                                 }
