@@ -56,6 +56,23 @@ namespace EasyXLS
             }
         }
 
+        /// <summary>
+        /// Runs an evaluation. NPOI files a formula's cache entry under its hash code without making it positive, and
+        /// Mono's hash codes are negative half the time: an evaluation that fails so is tried again with a new evaluator,
+        /// whose entries have new hash codes.
+        /// </summary>
+        internal T Evaluate<T>(Func<IFormulaEvaluator, T> evaluation)
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                try { return evaluation(Evaluator); }
+                catch (IndexOutOfRangeException) when (attempt < 40)
+                {
+                    Evaluator = Workbook.GetCreationHelper().CreateFormulaEvaluator();
+                }
+            }
+        }
+
         public int SheetCount()
         {
             return _sheets.Count;
@@ -139,7 +156,7 @@ namespace EasyXLS
                 foreach (ICell cell in row)
                     if (cell.CellType == CellType.Formula)
                     {
-                        try { document.Evaluator.EvaluateFormulaCell(cell); }
+                        try { document.Evaluate(evaluator => evaluator.EvaluateFormulaCell(cell)); }
                         catch (Exception) { }
                     }
         }

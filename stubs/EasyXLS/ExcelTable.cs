@@ -12,6 +12,7 @@ namespace EasyXLS
     {
         internal ExcelWorksheet Worksheet;
         private readonly List<CellRangeAddress> _merged = new List<CellRangeAddress>();
+        private readonly Dictionary<KeyValuePair<int, int>, ExcelCell> _cells = new Dictionary<KeyValuePair<int, int>, ExcelCell>();
         private readonly int _rowCount;
         private readonly int _columnCount;
 
@@ -69,7 +70,10 @@ namespace EasyXLS
         public ExcelCell easy_getCellAt(int row, int column)
         {
             if (row < 0 || column < 0) throw new ArgumentOutOfRangeException("row", "The cell reference must not be negative.");
-            return new ExcelCell(this, row, column);
+            ExcelCell cell;
+            if (!_cells.TryGetValue(new KeyValuePair<int, int>(row, column), out cell))
+                _cells[new KeyValuePair<int, int>(row, column)] = cell = new ExcelCell(this, row, column);
+            return cell;
         }
 
         public int MergeCellRangesCount()
@@ -210,7 +214,7 @@ namespace EasyXLS
                 cell.SetCellValue(value == "TRUE");
             else
                 cell.SetCellValue(value);
-            Document.Evaluator.NotifyUpdateCell(cell);
+            Document.Evaluator.ClearAllCachedResultValues();
         }
 
         /// <summary>Computes the cell's formula in its worksheet; getFormulaResultValue then gives the result.</summary>
@@ -220,8 +224,7 @@ namespace EasyXLS
             ICell cell = Cell;
             _formulaResult = "";
             if (cell == null || cell.CellType != CellType.Formula) return;
-            document.Evaluator.ClearAllCachedResultValues();
-            CellValue result = document.Evaluator.Evaluate(cell);
+            CellValue result = document.Evaluate(evaluator => evaluator.Evaluate(cell));
             switch (result.CellType)
             {
                 case CellType.Numeric: _formulaResult = result.NumberValue.ToString(CultureInfo.CurrentCulture); break;
@@ -246,7 +249,7 @@ namespace EasyXLS
             if (cell == null) return "";
             DataFormatter formatter = new DataFormatter(CultureInfo.CurrentCulture);
             if (cell.CellType != CellType.Formula) return formatter.FormatCellValue(cell);
-            try { return formatter.FormatCellValue(cell, Document.Evaluator); }
+            try { return Document.Evaluate(evaluator => formatter.FormatCellValue(cell, evaluator)); }
             catch (Exception) { }
             if (cell.CachedFormulaResultType != CellType.Numeric) return Text(cell.CachedFormulaResultType, cell);
             return formatter.FormatRawCellContents(cell.NumericCellValue, cell.CellStyle.DataFormat, cell.CellStyle.GetDataFormatString());

@@ -158,5 +158,49 @@ namespace EasyXLSGrid.Tests
             }
             return Save(workbook);
         }
+    
+        /// <summary>
+        /// Values 5, 10 and 15 in B2:J4 (a column a rule) under headers; K1 holds 10. Rules: between 6 and 12, not between,
+        /// equal 10, not equal, greater than, less than, greater or equal to $K$1, less or equal, and the formula $B2>7 over J2:J4.
+        /// Each colours the matching cells red, bold and blue, with a bottom border.
+        /// </summary>
+        public static string ConditionalFormats(bool xlsx)
+        {
+            IWorkbook workbook = Create(xlsx);
+            ISheet sheet = workbook.CreateSheet("Rules");
+            Cell(sheet, 0, 0).SetCellValue("Rules");
+            Cell(sheet, 0, 10).SetCellValue(10);
+            double[] values = { 5, 10, 15 };
+            for (int column = 1; column <= 9; column++)
+                for (int row = 1; row <= 3; row++)
+                    Cell(sheet, row, column).SetCellValue(values[row - 1]);
+            ISheetConditionalFormatting formats = sheet.SheetConditionalFormatting;
+            IConditionalFormattingRule[] rules =
+            {
+                formats.CreateConditionalFormattingRule(ComparisonOperator.Between, "6", "12"),
+                formats.CreateConditionalFormattingRule(ComparisonOperator.NotBetween, "6", "12"),
+                formats.CreateConditionalFormattingRule(ComparisonOperator.Equal, "10"),
+                formats.CreateConditionalFormattingRule(ComparisonOperator.NotEqual, "10"),
+                formats.CreateConditionalFormattingRule(ComparisonOperator.GreaterThan, "10"),
+                formats.CreateConditionalFormattingRule(ComparisonOperator.LessThan, "10"),
+                formats.CreateConditionalFormattingRule(ComparisonOperator.GreaterThanOrEqual, "$K$1"),
+                formats.CreateConditionalFormattingRule(ComparisonOperator.LessThanOrEqual, "10"),
+                formats.CreateConditionalFormattingRule("$B2>7")
+            };
+            for (int i = 0; i < rules.Length; i++)
+            {
+                IPatternFormatting fill = rules[i].CreatePatternFormatting();
+                fill.FillBackgroundColor = IndexedColors.Red.Index;
+                fill.FillPattern = FillPattern.SolidForeground;
+                IFontFormatting font = rules[i].CreateFontFormatting();
+                font.SetFontStyle(false, true);
+                font.FontColorIndex = IndexedColors.Blue.Index;
+                IBorderFormatting border = rules[i].CreateBorderFormatting();
+                border.BorderBottom = BorderStyle.Thin;
+                border.BottomBorderColor = IndexedColors.Green.Index;
+                formats.AddConditionalFormatting(new[] { new NPOI.SS.Util.CellRangeAddress(1, 3, i + 1, i + 1) }, rules[i]);
+            }
+            return Save(workbook);
+        }
     }
 }
