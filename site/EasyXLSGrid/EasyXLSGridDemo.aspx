@@ -53,7 +53,11 @@
         <div id="divError" runat="server" visible="false">
             <asp:Label ID="lblErrorURL" runat="server" ForeColor="Red" />
         </div>
-        <div id="divImage" runat="server"></div>
+        <div id="divImage" runat="server">
+            <% if (hidFileName.Value != "" && grvEasyXLSGrid.Visible) { %>
+            <a id="lnkPrint" target="_blank" href="EasyXLSGridDemo.aspx?Print=1&amp;FileName=<%= Server.UrlEncode(ServerRootPath) %>&amp;SheetNumber=<%= sheetNumber %>&amp;LeftCorner=<%= Server.UrlEncode(leftCornerReference) %>&amp;RightCorner=<%= Server.UrlEncode(rightCornerReference) %>&amp;ShowPopulated=<%= cbShowPopulated.Checked %>&amp;PageSize=<%= grvEasyXLSGrid.PageSize %>&amp;PageNo=<%= grvEasyXLSGrid.PageIndex %><%= cbHideGridlines.Checked ? "&amp;IsDashboard=True" : "" %>">Print</a>
+            <% } %>
+        </div>
         <div id="divScroll" runat="server" style="overflow: auto; width: 100%; height: 600px;">
             <asp:GridView ID="grvEasyXLSGrid" runat="server" AutoGenerateColumns="false" AllowPaging="true" PageSize="50"
                 PagerSettings-Visible="false" CellPadding="0" GridLines="Both" OnRowDataBound="grvEasyXLSGrid_RowDataBound" />

@@ -67,23 +67,23 @@ namespace EasyXLSGrid.Tests
     {
         private readonly HttpClient _client;
         private readonly CookieContainer _cookies = new CookieContainer();
-        private readonly string _url;
+        public readonly string Url;
         public string Html = "";
 
         public Browser(Site site)
         {
-            _url = site.Url;
+            Url = site.Url;
             _client = new HttpClient(new HttpClientHandler { CookieContainer = _cookies });
         }
 
         public string Session
         {
-            get { return _cookies.GetCookies(new Uri(_url))["ASP.NET_SessionId"].Value; }
+            get { return _cookies.GetCookies(new Uri(Url))["ASP.NET_SessionId"].Value; }
         }
 
         public string Get(string url = null)
         {
-            return Html = _client.GetStringAsync(url ?? _url).Result;
+            return Html = _client.GetStringAsync(url ?? Url).Result;
         }
 
         /// <summary>The form's fields as the browser would post them.</summary>
@@ -142,7 +142,7 @@ namespace EasyXLSGrid.Tests
                 Name = "\"txtBoxFileUrl\"", FileName = "\"" + (file == null ? "" : Path.GetFileName(file)) + "\""
             };
             content.Add(upload);
-            HttpResponseMessage response = _client.PostAsync(_url, content).Result;
+            HttpResponseMessage response = _client.PostAsync(Url, content).Result;
             Html = response.Content.ReadAsStringAsync().Result;
             Assert.True(response.IsSuccessStatusCode, Html);
             return Html;

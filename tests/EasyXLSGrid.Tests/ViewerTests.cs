@@ -141,5 +141,45 @@ namespace EasyXLSGrid.Tests
             browser.Load(second);
             Assert.Equal(new[] { Path.GetFileName(second) }, Directory.GetFiles(folder).Select(Path.GetFileName));
         }
+    
+        private static string PrintLink(Browser browser)
+        {
+            System.Text.RegularExpressions.Match link = System.Text.RegularExpressions.Regex.Match(browser.Html, "<a id=\"lnkPrint\" target=\"_blank\" href=\"([^\"]*)\"");
+            Assert.True(link.Success, "no print link");
+            return new Uri(new Uri(browser.Url), System.Net.WebUtility.HtmlDecode(link.Groups[1].Value)).ToString();
+        }
+
+        [Fact]
+        public void HideGridlines()
+        {
+            Browser browser = new Browser(_site);
+            browser.Load(Workbooks.Rows(120), right: "A120", hideGridlines: true);
+            Assert.Equal(120, browser.Grid().Count);
+            Assert.Contains("class=\"table_DASH\"", browser.Html);
+            Assert.All(browser.CellTags(), row => Assert.Contains("class=\"table_td_DASH\"", row[0]));
+            Assert.DoesNotContain("ucPager", browser.Html);
+
+            Browser print = new Browser(_site);
+            print.Get(PrintLink(browser));
+            Assert.Contains("class=\"table_DASH\"", print.Html);
+            Assert.Equal(120, print.Grid().Count);
+        }
+
+        [Fact]
+        public void PrintTheCurrentPage()
+        {
+            Browser browser = new Browser(_site);
+            browser.Load(Workbooks.Rows(120), right: "A120");
+            browser.PostBack("ucPager$lbnNext");
+
+            Browser print = new Browser(_site);
+            print.Get(PrintLink(browser));
+            Assert.Equal("", print.Error());
+            Assert.Equal(50, print.Grid().Count);
+            Assert.Equal("row 51", print.Grid()[0][0]);
+            Assert.DoesNotContain("ucPager", print.Html);
+            Assert.DoesNotContain("lnkPrint", print.Html);
+            Assert.DoesNotContain("overflow", System.Text.RegularExpressions.Regex.Match(print.Html, "<div id=\"divScroll\"[^>]*>").Value);
+        }
     }
 }

@@ -159,7 +159,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                     isDashboard = true;
                 divPager.Visible = true;
 
-                filePath = Server.MapPath(hidFileName.Value);
+                filePath = isPrinting == 1 ? isFileName : Server.MapPath(hidFileName.Value);
                 if ((filePath.Substring(filePath.LastIndexOf(".") + 1) != "xls") &&
                         (filePath.Substring(filePath.LastIndexOf(".") + 1) != "xlsx"))
                 {
