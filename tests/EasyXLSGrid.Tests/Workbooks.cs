@@ -202,5 +202,37 @@ namespace EasyXLSGrid.Tests
             }
             return Save(workbook);
         }
+    
+        private static byte[] Picture(System.Drawing.Imaging.ImageFormat format, System.Drawing.Color color)
+        {
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(40, 30))
+            using (MemoryStream stream = new MemoryStream())
+            {
+                using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap)) graphics.Clear(color);
+                bitmap.Save(stream, format);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>A PNG picture over B2:C5 and a JPEG one over E3:F6, with a few values; PNG pictures at K20 and H1, out of A1:H10.</summary>
+        public static string Pictures(bool xlsx)
+        {
+            IWorkbook workbook = Create(xlsx);
+            ISheet sheet = workbook.CreateSheet("Pictures");
+            for (int row = 0; row < 10; row++) Cell(sheet, row, 0).SetCellValue("row " + (row + 1));
+            IDrawing drawing = sheet.CreateDrawingPatriarch();
+            int png = workbook.AddPicture(Picture(System.Drawing.Imaging.ImageFormat.Png, System.Drawing.Color.Red), PictureType.PNG);
+            int jpeg = workbook.AddPicture(Picture(System.Drawing.Imaging.ImageFormat.Jpeg, System.Drawing.Color.Blue), PictureType.JPEG);
+            // the last starts in H1 past the middle of the cell, so it counts as in I1, out of the range too
+            int[][] places = { new[] { 1, 1, 3, 5, png }, new[] { 4, 2, 6, 6, jpeg }, new[] { 10, 19, 12, 22, png }, new[] { 7, 0, 9, 3, png } };
+            foreach (int[] place in places)
+            {
+                IClientAnchor anchor = workbook.GetCreationHelper().CreateClientAnchor();
+                anchor.Col1 = place[0]; anchor.Row1 = place[1]; anchor.Col2 = place[2]; anchor.Row2 = place[3];
+                if (place[0] == 7) anchor.Dx1 = xlsx ? 40 * 9525 : 640;
+                drawing.CreatePicture(anchor, place[4]);
+            }
+            return Save(workbook);
+        }
     }
 }

@@ -2680,12 +2680,12 @@ namespace EasyXLSDemoApp.EasyXLSData
                         DirectoryInfo directory = new DirectoryInfo(HttpContext.Current.Server.MapPath("~/EasyXLSImage/" + UserSession));
                         if (directory.Exists)
                         {
-                            pathForImageDirectory = directory.FullName + @"\Image" + l + "_" + availableImageNames[l] + ".png";
+                            pathForImageDirectory = directory.FullName + "/Image" + l + "_" + availableImageNames[l] + ".png";
                         }
                         else
                         {
                             DirectoryInfo d = Directory.CreateDirectory(HttpContext.Current.Server.MapPath("~/EasyXLSImage/" + UserSession + "/"));
-                            pathForImageDirectory = d.FullName + @"\Image" + l + "_" + availableImageNames[l] + ".png";
+                            pathForImageDirectory = d.FullName + "/Image" + l + "_" + availableImageNames[l] + ".png";
                         }
 
                         b.Save(pathForImageDirectory, System.Drawing.Imaging.ImageFormat.Png);
