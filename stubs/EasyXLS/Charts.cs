@@ -1,6 +1,9 @@
 // Stand-in for the EasyXLS library (not served by any registry): the chart model (chart, series,
 // axes, title, legend, gridlines). Only the members the site calls.
 using System.Collections.Generic;
+using NPOI;
+using NPOI.HSSF.UserModel;
+using NPOI.XSSF.UserModel;
 using EasyXLS.Drawings;
 using EasyXLS.Drawings.Formatting;
 
@@ -25,7 +28,17 @@ namespace EasyXLS.Charts
         /// <summary>The charts of a worksheet's drawing, or a chart sheet's chart.</summary>
         internal static List<ExcelChart> Read(ExcelSheet sheet)
         {
-            return new List<ExcelChart>();
+            List<ExcelChart> charts = new List<ExcelChart>();
+            XSSFSheet xlsx = sheet.Sheet as XSSFSheet;
+            if (xlsx != null)
+            {
+                foreach (POIXMLDocumentPart part in xlsx.GetRelations())
+                    if (part is XSSFDrawing)
+                        ChartXml.ReadDrawing(sheet.Sheet, (XSSFDrawing)part, charts);
+            }
+            else if (sheet.Sheet is HSSFSheet)
+                ChartRecords.Read((HSSFSheet)sheet.Sheet, charts);
+            return charts;
         }
 
         public int easy_getChartType() { return ChartType; }

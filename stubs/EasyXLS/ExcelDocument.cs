@@ -125,7 +125,12 @@ namespace EasyXLS
 
         private List<Drawings.ExcelImage> Images
         {
-            get { return _images ?? (_images = Drawings.ExcelImage.Read(this)); }
+            get
+            {
+                // an .xls sheet's charts are found in its records, which reading its drawing gathers up: charts first
+                if (this is ExcelWorksheet) ((ExcelWorksheet)this).ChartCount();
+                return _images ?? (_images = Drawings.ExcelImage.Read(this));
+            }
         }
     }
 

@@ -234,5 +234,67 @@ namespace EasyXLSGrid.Tests
             }
             return Save(workbook);
         }
+    
+        private const string ChartSpace = "<c:chartSpace xmlns:c=\"http://schemas.openxmlformats.org/drawingml/2006/chart\" " +
+            "xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\"><c:chart>{0}<c:plotArea><c:layout/>{1}</c:plotArea>" +
+            "<c:legend><c:legendPos val=\"r\"/></c:legend><c:plotVisOnly val=\"1\"/></c:chart></c:chartSpace>";
+        private const string Axes = "<c:catAx><c:axId val=\"1\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling><c:axPos val=\"b\"/>" +
+            "<c:crossAx val=\"2\"/></c:catAx><c:valAx><c:axId val=\"2\"/><c:scaling><c:orientation val=\"minMax\"/></c:scaling>" +
+            "<c:axPos val=\"l\"/><c:majorGridlines/><c:crossAx val=\"1\"/></c:valAx>";
+
+        private static string Title(string text)
+        {
+            return "<c:title><c:tx><c:rich><a:bodyPr/><a:p><a:r><a:t>" + text + "</a:t></a:r></a:p></c:rich></c:tx></c:title>";
+        }
+
+        private static string Series(int index, string column, string marker = "")
+        {
+            return "<c:ser><c:idx val=\"" + index + "\"/><c:order val=\"" + index + "\"/><c:tx><c:strRef><c:f>Data!$" + column + "$1</c:f></c:strRef></c:tx>" +
+                marker + "<c:cat><c:strRef><c:f>Data!$A$2:$A$6</c:f></c:strRef></c:cat><c:val><c:numRef><c:f>Data!$" + column + "$2:$" + column + "$6</c:f></c:numRef></c:val></c:ser>";
+        }
+
+        /// <summary>
+        /// Months and their sales and costs in A1:C6 of sheet "Data", with a clustered column chart over E2:K14, a line chart with markers
+        /// over E16:K28, a pie chart over M2:R14, and a column chart over T30:X40, out of A1:R29.
+        /// </summary>
+        public static string Charts()
+        {
+            XSSFWorkbook workbook = new XSSFWorkbook();
+            ISheet sheet = workbook.CreateSheet("Data");
+            string[] months = { "Month", "Jan", "Feb", "Mar", "Apr", "May" };
+            double[] sales = { 10, 40, 25, 55, 30 }, costs = { 5, 15, 20, 10, 25 };
+            for (int row = 0; row < 6; row++)
+            {
+                Cell(sheet, row, 0).SetCellValue(months[row]);
+                if (row == 0) { Cell(sheet, 0, 1).SetCellValue("Sales"); Cell(sheet, 0, 2).SetCellValue("Costs"); continue; }
+                Cell(sheet, row, 1).SetCellValue(sales[row - 1]);
+                Cell(sheet, row, 2).SetCellValue(costs[row - 1]);
+            }
+            string[] charts =
+            {
+                string.Format(ChartSpace, Title("Sales and costs"), "<c:barChart><c:barDir val=\"col\"/><c:grouping val=\"clustered\"/>" +
+                    Series(0, "B") + Series(1, "C") + "<c:axId val=\"1\"/><c:axId val=\"2\"/></c:barChart>" + Axes),
+                string.Format(ChartSpace, Title("Sales trend"), "<c:lineChart><c:grouping val=\"standard\"/>" +
+                    Series(0, "B", "<c:marker><c:symbol val=\"circle\"/><c:size val=\"6\"/></c:marker>") +
+                    "<c:marker val=\"1\"/><c:axId val=\"1\"/><c:axId val=\"2\"/></c:lineChart>" + Axes),
+                string.Format(ChartSpace, Title("Sales share"), "<c:pieChart><c:varyColors val=\"1\"/>" + Series(0, "B") +
+                    "<c:firstSliceAng val=\"0\"/></c:pieChart>"),
+                string.Format(ChartSpace, Title("Outside"), "<c:barChart><c:barDir val=\"col\"/><c:grouping val=\"clustered\"/>" +
+                    Series(0, "C") + "<c:axId val=\"1\"/><c:axId val=\"2\"/></c:barChart>" + Axes)
+            };
+            int[][] places = { new[] { 4, 1, 11, 14 }, new[] { 4, 15, 11, 28 }, new[] { 12, 1, 18, 14 }, new[] { 19, 29, 24, 40 } };
+            XSSFDrawing drawing = (XSSFDrawing)sheet.CreateDrawingPatriarch();
+            foreach (int[] place in places)
+                drawing.CreateChart(new XSSFClientAnchor(0, 0, 0, 0, place[0], place[1], place[2], place[3]));
+            string path = Save(workbook);
+            using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.Open(path, System.IO.Compression.ZipArchiveMode.Update))
+                for (int i = 0; i < charts.Length; i++)
+                {
+                    zip.GetEntry("xl/charts/chart" + (i + 1) + ".xml").Delete();
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry("xl/charts/chart" + (i + 1) + ".xml").Open()))
+                        writer.Write(charts[i]);
+                }
+            return path;
+        }
     }
 }
