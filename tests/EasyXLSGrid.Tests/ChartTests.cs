@@ -58,5 +58,18 @@ namespace EasyXLSGrid.Tests
             Assert.Equal(new[] { 1, 15, 1 }, new[] { charts[0].Item1, charts[1].Item1, charts[2].Item1 });
             Assert.All(charts.Values, chart => Assert.True(File.Exists(chart.Item3)));
         }
+    
+        [Fact]
+        public void AChartSheetShowsItsChart()
+        {
+            Browser browser = new Browser(_site);
+            browser.Load(Workbooks.ChartSheet(), sheet: "2", right: "H20");
+            Assert.Equal("", browser.Error());
+            Dictionary<int, Tuple<int, string, string>> charts = Charts(browser);
+            Assert.Equal(new[] { 0 }, charts.Keys);
+            Assert.Equal(0, charts[0].Item1);
+            using (System.Drawing.Image picture = System.Drawing.Image.FromFile(charts[0].Item3))
+                Assert.Equal(new[] { 480, 288 }, new[] { picture.Width, picture.Height });
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
@@ -294,6 +295,52 @@ namespace EasyXLSGrid.Tests
                     using (StreamWriter writer = new StreamWriter(zip.CreateEntry("xl/charts/chart" + (i + 1) + ".xml").Open()))
                         writer.Write(charts[i]);
                 }
+            return path;
+        }
+    
+        private static void Write(System.IO.Compression.ZipArchive zip, string name, string text)
+        {
+            System.IO.Compression.ZipArchiveEntry old = zip.GetEntry(name);
+            if (old != null) old.Delete();
+            using (StreamWriter writer = new StreamWriter(zip.CreateEntry(name).Open())) writer.Write(text);
+        }
+
+        private static string Read(System.IO.Compression.ZipArchive zip, string name)
+        {
+            using (StreamReader reader = new StreamReader(zip.GetEntry(name).Open())) return reader.ReadToEnd();
+        }
+
+        /// <summary>The workbook of Charts with a second sheet, "Chart sheet", that is a chart sheet holding a column chart of the costs.</summary>
+        public static string ChartSheet()
+        {
+            string path = Charts();
+            const string relationships = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+            const string package = "http://schemas.openxmlformats.org/package/2006/relationships";
+            using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.Open(path, System.IO.Compression.ZipArchiveMode.Update))
+            {
+                Write(zip, "xl/charts/chart9.xml", string.Format(ChartSpace, Title("Costs"), "<c:barChart><c:barDir val=\"col\"/><c:grouping val=\"clustered\"/>" +
+                    Series(0, "C") + "<c:axId val=\"1\"/><c:axId val=\"2\"/></c:barChart>" + Axes));
+                Write(zip, "xl/drawings/drawing9.xml", "<xdr:wsDr xmlns:xdr=\"http://schemas.openxmlformats.org/drawingml/2006/spreadsheetDrawing\" " +
+                    "xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\"><xdr:absoluteAnchor><xdr:pos x=\"0\" y=\"0\"/>" +
+                    "<xdr:ext cx=\"4572000\" cy=\"2743200\"/><xdr:graphicFrame><xdr:nvGraphicFramePr><xdr:cNvPr id=\"2\" name=\"Chart 1\"/><xdr:cNvGraphicFramePr/>" +
+                    "</xdr:nvGraphicFramePr><xdr:xfrm><a:off x=\"0\" y=\"0\"/><a:ext cx=\"0\" cy=\"0\"/></xdr:xfrm><a:graphic><a:graphicData " +
+                    "uri=\"http://schemas.openxmlformats.org/drawingml/2006/chart\"><c:chart xmlns:c=\"http://schemas.openxmlformats.org/drawingml/2006/chart\" " +
+                    "xmlns:r=\"" + relationships + "\" r:id=\"rId1\"/></a:graphicData></a:graphic></xdr:graphicFrame><xdr:clientData/></xdr:absoluteAnchor></xdr:wsDr>");
+                Write(zip, "xl/drawings/_rels/drawing9.xml.rels", "<Relationships xmlns=\"" + package + "\"><Relationship Id=\"rId1\" " +
+                    "Type=\"" + relationships + "/chart\" Target=\"../charts/chart9.xml\"/></Relationships>");
+                Write(zip, "xl/chartsheets/sheet9.xml", "<chartsheet xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" " +
+                    "xmlns:r=\"" + relationships + "\"><sheetViews><sheetView workbookViewId=\"0\"/></sheetViews><drawing r:id=\"rId1\"/></chartsheet>");
+                Write(zip, "xl/chartsheets/_rels/sheet9.xml.rels", "<Relationships xmlns=\"" + package + "\"><Relationship Id=\"rId1\" " +
+                    "Type=\"" + relationships + "/drawing\" Target=\"../drawings/drawing9.xml\"/></Relationships>");
+                Write(zip, "[Content_Types].xml", Read(zip, "[Content_Types].xml").Replace("</Types>",
+                    "<Override PartName=\"/xl/chartsheets/sheet9.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.chartsheet+xml\"/>" +
+                    "<Override PartName=\"/xl/drawings/drawing9.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.drawing+xml\"/>" +
+                    "<Override PartName=\"/xl/charts/chart9.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.drawingml.chart+xml\"/></Types>"));
+                Write(zip, "xl/_rels/workbook.xml.rels", Read(zip, "xl/_rels/workbook.xml.rels").Replace("</Relationships>",
+                    "<Relationship Id=\"rId99\" Type=\"" + relationships + "/chartsheet\" Target=\"chartsheets/sheet9.xml\"/></Relationships>"));
+                Write(zip, "xl/workbook.xml", Regex.Replace(Read(zip, "xl/workbook.xml"), "</sheets>|</x:sheets>",
+                    match => "<sheet xmlns:r=\"" + relationships + "\" name=\"Chart sheet\" sheetId=\"9\" r:id=\"rId99\"/>" + match.Value));
+            }
             return path;
         }
     }
