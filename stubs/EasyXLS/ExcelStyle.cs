@@ -150,8 +150,9 @@ namespace EasyXLS
         internal static int FontSize(IWorkbook workbook, IFont font)
         {
             XSSFFont xlsxFont = font as XSSFFont;
-            if (xlsxFont != null && xlsxFont.GetCTFont().sizeOfSzArray() == 0 && font.Index != 0)
-                return FontSize(workbook, workbook.GetFontAt(0));
+            XSSFFont defaultFont = workbook.GetFontAt(0) as XSSFFont;
+            if (xlsxFont != null && xlsxFont.GetCTFont().sizeOfSzArray() == 0 && xlsxFont.GetCTFont() != defaultFont.GetCTFont())
+                return FontSize(workbook, defaultFont);
             return (int)Math.Round(font.FontHeightInPoints);
         }
 

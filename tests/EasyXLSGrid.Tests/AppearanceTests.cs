@@ -80,7 +80,7 @@ namespace EasyXLSGrid.Tests
         public void RichTextShowsItsRuns()
         {
             Browser browser = Load(true);
-            Assert.Matches("<div><span style=\"color:rgb\\(255,0,0\\);[^\"]*\">red</span>.*<span style=\"color:rgb\\(0,0,255\\);[^\"]*font-weight:bold[^\"]*\">blue</span></div>", browser.Html);
+            Assert.Matches("<div><span style=\"color:rgb\\(255,0,0\\);[^\"]*font-size:11pt[^\"]*\">red</span>.*<span style=\"color:rgb\\(0,0,255\\);[^\"]*font-weight:bold[^\"]*\">blue</span></div>", browser.Html);
         }
     }
 }

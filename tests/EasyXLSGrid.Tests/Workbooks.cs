@@ -142,6 +142,7 @@ namespace EasyXLSGrid.Tests
             Cell(sheet, 33, 0).CellComment = comment;
             IRichTextString rich = workbook.GetCreationHelper().CreateRichTextString("red blue");
             IFont red = workbook.CreateFont(), blue = workbook.CreateFont();
+            red.FontHeightInPoints = blue.FontHeightInPoints = 11;
             red.Color = IndexedColors.Red.Index;
             blue.Color = IndexedColors.Blue.Index;
             blue.IsBold = true;
