@@ -78,7 +78,7 @@ namespace EasyXLS
         private readonly int _underline;
         private readonly ColorRef _foreground, _background;
         private readonly int[] _borderStyle = new int[4];
-        private readonly ColorRef[] _borderColor = new ColorRef[4];
+        private ColorRef[] _borderColor = new ColorRef[4];
         private const int LEFT = 0, RIGHT = 1, TOP = 2, BOTTOM = 3;
 
         internal ExcelCondition(IWorkbook workbook, IConditionalFormattingRule rule, CT_Dxf dxf)
@@ -108,12 +108,7 @@ namespace EasyXLS
                 _borderStyle[TOP] = (int)border.BorderTop;
                 _borderStyle[BOTTOM] = (int)border.BorderBottom;
                 if (dxf != null && dxf.border != null)
-                {
-                    _borderColor[LEFT] = ColorRef.Of(dxf.border.left == null ? null : dxf.border.left.color);
-                    _borderColor[RIGHT] = ColorRef.Of(dxf.border.right == null ? null : dxf.border.right.color);
-                    _borderColor[TOP] = ColorRef.Of(dxf.border.top == null ? null : dxf.border.top.color);
-                    _borderColor[BOTTOM] = ColorRef.Of(dxf.border.bottom == null ? null : dxf.border.bottom.color);
-                }
+                    _borderColor = ColorRef.Of(dxf.border);
                 else
                 {
                     _borderColor[LEFT] = ColorRef.Indexed(workbook, border.LeftBorderColor);

@@ -39,6 +39,13 @@ namespace EasyXLS
             return new ColorRef();
         }
 
+        /// <summary>The colours of a border's left, right, top and bottom sides.</summary>
+        public static ColorRef[] Of(CT_Border border)
+        {
+            CT_BorderPr[] sides = { border.left, border.right, border.top, border.bottom };
+            return Array.ConvertAll(sides, side => Of(side == null ? null : side.color));
+        }
+
         /// <summary>A colour of the workbook's palette (Excel's default palette for .xlsx); automatic is empty.</summary>
         public static ColorRef Indexed(IWorkbook workbook, short index)
         {
@@ -116,11 +123,7 @@ namespace EasyXLS
             XSSFCellStyle xlsxStyle = style as XSSFCellStyle;
             if (xlsxStyle != null)
             {
-                CT_Border border = xlsxStyle.GetCTBorder();
-                result._borderColor[LEFT] = ColorRef.Of(border.left == null ? null : border.left.color);
-                result._borderColor[RIGHT] = ColorRef.Of(border.right == null ? null : border.right.color);
-                result._borderColor[TOP] = ColorRef.Of(border.top == null ? null : border.top.color);
-                result._borderColor[BOTTOM] = ColorRef.Of(border.bottom == null ? null : border.bottom.color);
+                result._borderColor = ColorRef.Of(xlsxStyle.GetCTBorder());
                 CT_PatternFill patternFill = xlsxStyle.GetCTFill() == null ? null : xlsxStyle.GetCTFill().patternFill;
                 fill = ColorRef.Of(patternFill == null ? null : patternFill.fgColor);
                 patternBack = ColorRef.Of(patternFill == null ? null : patternFill.bgColor);
