@@ -286,43 +286,45 @@ namespace EasyXLS
         public bool Bold, Italic, Strike;
         public int Underline;
 
-        private static RichText Of(IWorkbook workbook, string text, IFont font)
+        private static RichText Of(ExcelDocument document, string text, IFont font)
         {
+            IWorkbook workbook = document.Workbook;
             ColorRef color = ColorRef.OfFont(workbook, font);
             return new RichText
             {
                 Text = text, Font = font.FontName, Size = ExcelStyle.FontSize(workbook, font),
-                Color = color.Theme != null ? color.Theme.getColorForTheme(ExcelTheme.Of(workbook)) : color.Color,
+                Color = color.Theme != null ? color.Theme.getColorForTheme(document.getTheme()) : color.Color,
                 Bold = font.IsBold, Italic = font.IsItalic, Strike = font.IsStrikeout, Underline = ExcelStyle.Underline(font.Underline)
             };
         }
 
-        public static List<RichText> Runs(IWorkbook workbook, ICell cell)
+        public static List<RichText> Runs(ExcelDocument document, ICell cell)
         {
-            IFont cellFont = (cell.CellStyle ?? workbook.GetCellStyleAt(0)).GetFont(workbook);
-            return Runs(workbook, cell.RichStringCellValue, cellFont);
+            IFont cellFont = (cell.CellStyle ?? document.Workbook.GetCellStyleAt(0)).GetFont(document.Workbook);
+            return Runs(document, cell.RichStringCellValue, cellFont);
         }
 
-        public static List<RichText> Runs(IWorkbook workbook, IRichTextString text)
+        public static List<RichText> Runs(ExcelDocument document, IRichTextString text)
         {
-            return Runs(workbook, text, workbook.GetFontAt(0));
+            return Runs(document, text, document.Workbook.GetFontAt(0));
         }
 
-        private static List<RichText> Runs(IWorkbook workbook, IRichTextString text, IFont baseFont)
+        private static List<RichText> Runs(ExcelDocument document, IRichTextString text, IFont baseFont)
         {
             List<RichText> runs = new List<RichText>();
             string s = text.String ?? "";
             int count = text.NumFormattingRuns;
             int start = count > 0 ? text.GetIndexOfFormattingRun(0) : s.Length;
-            if (start > 0 || count == 0) runs.Add(Of(workbook, s.Substring(0, start), baseFont));
+            if (start > 0 || count == 0) runs.Add(Of(document, s.Substring(0, start), baseFont));
             for (int i = 0; i < count; i++)
             {
                 int from = text.GetIndexOfFormattingRun(i);
                 int to = i + 1 < count ? text.GetIndexOfFormattingRun(i + 1) : s.Length;
                 IFont font = null;
+                IWorkbook workbook = document.Workbook;
                 if (text is XSSFRichTextString) font = ((XSSFRichTextString)text).GetFontOfFormattingRun(i);
                 else if (text is HSSFRichTextString) font = workbook.GetFontAt(((HSSFRichTextString)text).GetFontOfFormattingRun(i));
-                if (to > from) runs.Add(Of(workbook, s.Substring(from, to - from), font ?? baseFont));
+                if (to > from) runs.Add(Of(document, s.Substring(from, to - from), font ?? baseFont));
             }
             return runs;
         }

@@ -150,6 +150,7 @@ namespace EasyXLS
         private readonly int _row;
         private readonly int _column;
         private string _formulaResult = "";
+        private ExcelStyle _style;
 
         internal ExcelCell(ExcelTable table, int row, int column)
         {
@@ -273,6 +274,11 @@ namespace EasyXLS
 
         public ExcelStyle getStyle()
         {
+            return _style ?? (_style = ReadStyle());
+        }
+
+        private ExcelStyle ReadStyle()
+        {
             ICell cell = Cell;
             ICellStyle style = cell != null ? cell.CellStyle : null;
             if (style == null)
@@ -315,21 +321,21 @@ namespace EasyXLS
         {
             ICell cell = Cell;
             IComment comment = cell != null ? cell.CellComment : null;
-            return comment == null ? null : new ExcelComment(_table.Sheet.Workbook, comment);
+            return comment == null ? null : new ExcelComment(Document, comment);
         }
 
         /// <summary>True where the cell's text has runs in more than one format.</summary>
         public bool IsHTMLUsed()
         {
             ICell cell = Cell;
-            return cell != null && cell.CellType == CellType.String && RichText.Runs(_table.Sheet.Workbook, cell).Count > 1;
+            return cell != null && cell.CellType == CellType.String && RichText.Runs(Document, cell).Count > 1;
         }
 
         /// <summary>The cell's text as HTML: one span a run, with its font, size and colour.</summary>
         public string getHTMLValue()
         {
             string html = "";
-            foreach (RichText run in RichText.Runs(_table.Sheet.Workbook, Cell))
+            foreach (RichText run in RichText.Runs(Document, Cell))
                 html += run.ToHtml();
             return html;
         }
@@ -341,10 +347,10 @@ namespace EasyXLS
         private readonly RichText _format;
         private readonly IClientAnchor _anchor;
 
-        internal ExcelComment(IWorkbook workbook, IComment comment)
+        internal ExcelComment(ExcelDocument document, IComment comment)
         {
             _text = comment.String.String;
-            List<RichText> runs = RichText.Runs(workbook, comment.String);
+            List<RichText> runs = RichText.Runs(document, comment.String);
             _format = runs[runs.Count - 1];
             try { _anchor = comment.ClientAnchor; } catch (Exception) { }
         }
