@@ -29,12 +29,14 @@ namespace EasyXLS.Drawings
             for (int r = anchor.Row1; r < anchor.Row2; r++) Height += RowHeight(sheet, r);
         }
 
-        private static int ColumnWidth(ISheet sheet, int column)
+        /// <summary>A column's width in pixels.</summary>
+        internal static int ColumnWidth(ISheet sheet, int column)
         {
             return (int)Math.Truncate(sheet.GetColumnWidth(column) / 256.0 * 7 + 5 + 0.5);
         }
 
-        private static int RowHeight(ISheet sheet, int row)
+        /// <summary>A row's height in pixels.</summary>
+        internal static int RowHeight(ISheet sheet, int row)
         {
             IRow sheetRow = sheet.GetRow(row);
             float points = sheetRow == null ? sheet.DefaultRowHeightInPoints : sheetRow.HeightInPoints;

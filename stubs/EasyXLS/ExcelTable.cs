@@ -110,7 +110,7 @@ namespace EasyXLS
         public int getHeight()
         {
             if (_row == null || _row.Height == _table.Sheet.DefaultRowHeight) return -1;
-            return (int)Math.Round(_row.HeightInPoints * 96 / 72);
+            return Drawings.DrawingObject.RowHeight(_table.Sheet, _row.RowNum);
         }
 
         public bool IsHiddenRow()
@@ -133,9 +133,8 @@ namespace EasyXLS
         /// <summary>The width in pixels, -1 where the column keeps the default width.</summary>
         public int getWidth()
         {
-            int width = _table.Sheet.GetColumnWidth(_column);
-            if (width == _table.Sheet.DefaultColumnWidth * 256) return -1;
-            return (int)Math.Truncate((width / 256.0 * 7 + 5) + 0.5);
+            if (_table.Sheet.GetColumnWidth(_column) == _table.Sheet.DefaultColumnWidth * 256) return -1;
+            return Drawings.DrawingObject.ColumnWidth(_table.Sheet, _column);
         }
 
         public bool IsHiddenColumn()
