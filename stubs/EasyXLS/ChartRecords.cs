@@ -5,9 +5,10 @@ using System;
 using System.Collections.Generic;
 using NPOI.DDF;
 using NPOI.HSSF.Record;
+using NPOI.HSSF.Record.Chart;
 using NPOI.HSSF.UserModel;
+using NPOI.SS.Formula;
 using NPOI.SS.Formula.PTG;
-using NPOI.SS.Util;
 
 namespace EasyXLS.Charts
 {
@@ -17,6 +18,7 @@ namespace EasyXLS.Charts
         {
             HSSFChart[] records = HSSFChart.GetSheetCharts(sheet);
             List<HSSFClientAnchor> anchors = Anchors(sheet);
+            HSSFEvaluationWorkbook book = HSSFEvaluationWorkbook.Create((HSSFWorkbook)sheet.Workbook);
             for (int i = 0; i < records.Length; i++)
             {
                 HSSFChart record = records[i];
@@ -35,11 +37,9 @@ namespace EasyXLS.Charts
                 foreach (HSSFChart.HSSFSeries data in record.Series)
                 {
                     ExcelSeries series = new ExcelSeries { Name = data.SeriesTitle ?? "" };
-                    RefPtgBase name = data.GetDataName() == null ? null : Array.Find(data.GetDataName().FormulaOfLink ?? new Ptg[0], ptg => ptg is RefPtgBase) as RefPtgBase;
-                    if (name != null) series.Name = prefix + new CellReference(name.Row, name.Column, true, true).FormatAsString();
-                    if (data.GetValuesCellRange() != null) series.Values = prefix + Range(data.GetValuesCellRange());
-                    if (chart.CategoryLabels == "" && data.GetCategoryLabelsCellRange() != null)
-                        chart.CategoryLabels = prefix + Range(data.GetCategoryLabelsCellRange());
+                    series.Name = Link(book, prefix, data.GetDataName()) ?? series.Name;
+                    series.Values = Link(book, prefix, data.GetDataValues()) ?? series.Values;
+                    if (chart.CategoryLabels == "") chart.CategoryLabels = Link(book, prefix, data.GetDataCategoryLabels()) ?? "";
                     chart.Series.Add(series);
                 }
                 charts.Add(chart);
@@ -86,10 +86,16 @@ namespace EasyXLS.Charts
             return found;
         }
 
-        private static string Range(CellRangeAddressBase range)
+        /// <summary>
+        /// The cells a link refers to, as "=Sheet!$A$1:$B$2", with the sheet of its 3-D reference, or the chart's own sheet
+        /// where the reference names none; null where the link refers to no cells.
+        /// </summary>
+        private static string Link(HSSFEvaluationWorkbook book, string prefix, BRAIRecord link)
         {
-            return new CellReference(range.FirstRow, range.FirstColumn, true, true).FormatAsString() + ":" +
-                new CellReference(range.LastRow, range.LastColumn, true, true).FormatAsString();
+            Ptg[] formula = link == null ? null : link.FormulaOfLink;
+            if (formula == null || !Array.Exists(formula, ptg => ptg is RefPtgBase || ptg is AreaPtgBase)) return null;
+            string text = FormulaRenderer.ToFormulaString(book, formula);
+            return text.Contains("!") ? "=" + text : prefix + text;
         }
     }
 }

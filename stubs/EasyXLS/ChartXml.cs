@@ -1,5 +1,6 @@
 // Stand-in for the EasyXLS library (not served by any registry): reads the charts of an .xlsx
-// sheet from its drawing and chart parts (DrawingML) into the EasyXLS chart model.
+// sheet from its drawing and chart parts (DrawingML) into the EasyXLS chart model, and the
+// pictures of that drawing with their anchors.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -8,6 +9,7 @@ using System.Xml;
 using NPOI;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
+using EasyXLS.Drawings;
 using EasyXLS.Drawings.Formatting;
 using EasyXLS.Themes;
 
@@ -43,18 +45,38 @@ namespace EasyXLS.Charts
         /// <summary>Each chart frame of the drawing, with its anchor.</summary>
         public static void ReadDrawing(ISheet sheet, XSSFDrawing drawing, List<ExcelChart> charts)
         {
+            ReadDrawing(sheet, drawing, ".//c:chart", "id", part =>
+            {
+                ExcelChart chart = new ExcelChart();
+                ReadChart(chart, Load(part));
+                charts.Add(chart);
+                return chart;
+            });
+        }
+
+        /// <summary>Each picture of the drawing, with its anchor.</summary>
+        public static void ReadPictures(ISheet sheet, XSSFDrawing drawing, List<ExcelImage> images)
+        {
+            ReadDrawing(sheet, drawing, "xdr:pic/xdr:blipFill/a:blip", "embed", part =>
+            {
+                XSSFPictureData picture = part as XSSFPictureData;
+                if (picture == null) return null;
+                images.Add(new ExcelImage(picture.Data));
+                return images[images.Count - 1];
+            });
+        }
+
+        /// <summary>Each anchor of the drawing whose object links a part at the path: the object that part makes, placed by the anchor.</summary>
+        private static void ReadDrawing(ISheet sheet, XSSFDrawing drawing, string path, string link, Func<POIXMLDocumentPart, DrawingObject> read)
+        {
             XmlDocument xml = Load(drawing);
             XmlNamespaceManager ns = Names(xml);
             foreach (XmlElement anchor in xml.DocumentElement.ChildNodes.OfType())
             {
-                XmlElement chartRef = (XmlElement)anchor.SelectSingleNode(".//c:chart", ns);
-                if (chartRef == null) continue;
-                POIXMLDocumentPart part = drawing.GetRelationById(chartRef.GetAttribute("id", R));
-                if (part == null) continue;
-                ExcelChart chart = new ExcelChart();
-                Place(sheet, chart, anchor, ns);
-                ReadChart(chart, Load(part));
-                charts.Add(chart);
+                XmlElement linked = (XmlElement)anchor.SelectSingleNode(path, ns);
+                POIXMLDocumentPart part = linked == null ? null : drawing.GetRelationById(linked.GetAttribute(link, R));
+                DrawingObject drawn = part == null ? null : read(part);
+                if (drawn != null) Place(sheet, drawn, anchor, ns);
             }
         }
 
@@ -70,23 +92,23 @@ namespace EasyXLS.Charts
             return found == null ? fallback : (int)long.Parse(found.InnerText.Trim(), CultureInfo.InvariantCulture);
         }
 
-        private static void Place(ISheet sheet, ExcelChart chart, XmlElement anchor, XmlNamespaceManager ns)
+        /// <summary>
+        /// Places the object by its anchor: two cells, a cell and a size, or a point and a size (pos and ext, in EMU).
+        /// A size of zero keeps the object's default size.
+        /// </summary>
+        private static void Place(ISheet sheet, DrawingObject drawn, XmlElement anchor, XmlNamespaceManager ns)
         {
-            XmlNode from = anchor.SelectSingleNode("xdr:from", ns), to = anchor.SelectSingleNode("xdr:to", ns);
-            XmlElement ext = (XmlElement)anchor.SelectSingleNode("xdr:ext", ns);
-            if (from != null && to != null)
-            {
-                chart.Place(sheet, new XSSFClientAnchor(Int(from, "xdr:colOff", ns), Int(from, "xdr:rowOff", ns), Int(to, "xdr:colOff", ns), Int(to, "xdr:rowOff", ns),
-                    Int(from, "xdr:col", ns), Int(from, "xdr:row", ns), Int(to, "xdr:col", ns), Int(to, "xdr:row", ns)));
-                return;
-            }
+            XmlNode from = anchor.SelectSingleNode("xdr:from", ns), to = anchor.SelectSingleNode("xdr:to", ns) ?? from;
+            XmlElement ext = (XmlElement)anchor.SelectSingleNode("xdr:ext", ns), pos = (XmlElement)anchor.SelectSingleNode("xdr:pos", ns);
             if (from != null)
-                chart.Place(sheet, new XSSFClientAnchor(Int(from, "xdr:colOff", ns), Int(from, "xdr:rowOff", ns), Int(from, "xdr:colOff", ns), Int(from, "xdr:rowOff", ns),
-                    Int(from, "xdr:col", ns), Int(from, "xdr:row", ns), Int(from, "xdr:col", ns), Int(from, "xdr:row", ns)));
-            if (ext != null)
+                drawn.Place(sheet, new XSSFClientAnchor(Int(from, "xdr:colOff", ns), Int(from, "xdr:rowOff", ns), Int(to, "xdr:colOff", ns), Int(to, "xdr:rowOff", ns),
+                    Int(from, "xdr:col", ns), Int(from, "xdr:row", ns), Int(to, "xdr:col", ns), Int(to, "xdr:row", ns)));
+            else if (pos != null)
+                drawn.PlaceAt(sheet, (int)(long.Parse(pos.GetAttribute("x")) / 9525), (int)(long.Parse(pos.GetAttribute("y")) / 9525));
+            if (to == from && ext != null && long.Parse(ext.GetAttribute("cx")) > 0 && long.Parse(ext.GetAttribute("cy")) > 0)
             {
-                chart.Width = (int)(long.Parse(ext.GetAttribute("cx")) / 9525);
-                chart.Height = (int)(long.Parse(ext.GetAttribute("cy")) / 9525);
+                drawn.Width = (int)(long.Parse(ext.GetAttribute("cx")) / 9525);
+                drawn.Height = (int)(long.Parse(ext.GetAttribute("cy")) / 9525);
             }
         }
 

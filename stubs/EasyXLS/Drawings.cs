@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
+using EasyXLS.Charts;
 using EasyXLS.Drawings.Formatting;
 
 namespace EasyXLS.Drawings
@@ -23,10 +24,24 @@ namespace EasyXLS.Drawings
             VerticalOffset = xlsx ? anchor.Dy1 / 9525 : anchor.Dy1 * RowHeight(sheet, anchor.Row1) / 256;
             int right = xlsx ? anchor.Dx2 / 9525 : anchor.Dx2 * ColumnWidth(sheet, anchor.Col2) / 1024;
             int bottom = xlsx ? anchor.Dy2 / 9525 : anchor.Dy2 * RowHeight(sheet, anchor.Row2) / 256;
-            Width = right - HorizontalOffset;
-            for (int c = anchor.Col1; c < anchor.Col2; c++) Width += ColumnWidth(sheet, c);
-            Height = bottom - VerticalOffset;
-            for (int r = anchor.Row1; r < anchor.Row2; r++) Height += RowHeight(sheet, r);
+            int width = right - HorizontalOffset, height = bottom - VerticalOffset;
+            for (int c = anchor.Col1; c < anchor.Col2; c++) width += ColumnWidth(sheet, c);
+            for (int r = anchor.Row1; r < anchor.Row2; r++) height += RowHeight(sheet, r);
+            // an anchor of no size keeps the default size
+            if (width > 0 && height > 0)
+            {
+                Width = width;
+                Height = height;
+            }
+        }
+
+        /// <summary>Places the object at a point of the sheet, in pixels from the sheet's top left corner.</summary>
+        internal void PlaceAt(ISheet sheet, int x, int y)
+        {
+            for (Column = 0; x >= ColumnWidth(sheet, Column); Column++) x -= ColumnWidth(sheet, Column);
+            for (Row = 0; y >= RowHeight(sheet, Row); Row++) y -= RowHeight(sheet, Row);
+            HorizontalOffset = x;
+            VerticalOffset = y;
         }
 
         /// <summary>A column's width in pixels.</summary>
@@ -74,10 +89,7 @@ namespace EasyXLS.Drawings
             if (sheet.Sheet is XSSFSheet)
             {
                 XSSFDrawing drawing = ((XSSFSheet)sheet.Sheet).GetDrawingPatriarch();
-                if (drawing != null)
-                    foreach (XSSFShape shape in drawing.GetShapes())
-                        if (shape is XSSFPicture)
-                            images.Add(Of(sheet.Sheet, ((XSSFPicture)shape).ClientAnchor, ((XSSFPicture)shape).PictureData.Data));
+                if (drawing != null) ChartXml.ReadPictures(sheet.Sheet, drawing, images);
             }
             else if (sheet.Sheet is HSSFSheet)
             {
@@ -85,17 +97,17 @@ namespace EasyXLS.Drawings
                 if (patriarch != null)
                     foreach (HSSFShape shape in patriarch.Children)
                         if (shape is HSSFPicture && shape.Anchor is HSSFClientAnchor)
-                            images.Add(Of(sheet.Sheet, (HSSFClientAnchor)shape.Anchor, ((HSSFPicture)shape).PictureData.Data));
+                        {
+                            images.Add(new ExcelImage(((HSSFPicture)shape).PictureData.Data));
+                            images[images.Count - 1].Place(sheet.Sheet, (HSSFClientAnchor)shape.Anchor);
+                        }
             }
             return images;
         }
 
-        private static ExcelImage Of(ISheet sheet, IClientAnchor anchor, byte[] bytes)
+        internal ExcelImage(byte[] bytes)
         {
-            ExcelImage image = new ExcelImage();
-            image._bytes = bytes;
-            image.Place(sheet, anchor);
-            return image;
+            _bytes = bytes;
         }
 
         /// <summary>"" for a picture stored in the workbook.</summary>

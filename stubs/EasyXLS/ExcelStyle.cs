@@ -8,6 +8,7 @@ using NPOI.HSSF.Util;
 using NPOI.OpenXmlFormats.Spreadsheet;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
+using NPOI.XSSF.UserModel.Extensions;
 using EasyXLS.Themes;
 
 namespace EasyXLS
@@ -114,22 +115,26 @@ namespace EasyXLS
             result._wrap = style.WrapText;
             result._horizontalAlignment = Horizontal(style.Alignment);
             result._verticalAlignment = Vertical(style.VerticalAlignment);
-            result._borderStyle[LEFT] = (int)style.BorderLeft;
-            result._borderStyle[RIGHT] = (int)style.BorderRight;
-            result._borderStyle[TOP] = (int)style.BorderTop;
-            result._borderStyle[BOTTOM] = (int)style.BorderBottom;
             result.Pattern = (int)style.FillPattern;
             ColorRef fill, patternBack;
             XSSFCellStyle xlsxStyle = style as XSSFCellStyle;
             if (xlsxStyle != null)
             {
-                result._borderColor = ColorRef.Of(xlsxStyle.GetCTBorder());
+                // the border that the format names, whether or not it says applyBorder, as Excel reads it
+                XSSFCellBorder border = ((XSSFWorkbook)workbook).GetStylesSource().GetBorderAt((int)xlsxStyle.GetCoreXf().borderId);
+                result._borderStyle = Array.ConvertAll(new[] { BorderSide.LEFT, BorderSide.RIGHT, BorderSide.TOP, BorderSide.BOTTOM },
+                    side => (int)border.GetBorderStyle(side));
+                result._borderColor = ColorRef.Of(border.GetCTBorder());
                 CT_PatternFill patternFill = xlsxStyle.GetCTFill() == null ? null : xlsxStyle.GetCTFill().patternFill;
                 fill = ColorRef.Of(patternFill == null ? null : patternFill.fgColor);
                 patternBack = ColorRef.Of(patternFill == null ? null : patternFill.bgColor);
             }
             else
             {
+                result._borderStyle[LEFT] = (int)style.BorderLeft;
+                result._borderStyle[RIGHT] = (int)style.BorderRight;
+                result._borderStyle[TOP] = (int)style.BorderTop;
+                result._borderStyle[BOTTOM] = (int)style.BorderBottom;
                 result._borderColor[LEFT] = ColorRef.Indexed(workbook, style.LeftBorderColor);
                 result._borderColor[RIGHT] = ColorRef.Indexed(workbook, style.RightBorderColor);
                 result._borderColor[TOP] = ColorRef.Indexed(workbook, style.TopBorderColor);

@@ -49,7 +49,7 @@ namespace EasyXLSGrid.Tests
         [Fact]
         public void ChartsOfAnXlsShowAtTheirAnchors()
         {
-            // data/charts.xls: the workbook of Workbooks.Charts, saved as Excel 97-2003 by LibreOffice
+            // data/charts.xls: the workbook of Workbooks.ChartSheet, saved as Excel 97-2003 by LibreOffice
             Browser browser = new Browser(_site);
             browser.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "charts.xls"), right: "R29");
             Assert.Equal("", browser.Error());
@@ -59,17 +59,45 @@ namespace EasyXLSGrid.Tests
             Assert.All(charts.Values, chart => Assert.True(File.Exists(chart.Item3)));
         }
     
-        [Fact]
-        public void AChartSheetShowsItsChart()
+        /// <summary>The chart of the workbook's chart sheet, sheet 2, shown at A1 in the default size: its picture's file.</summary>
+        private string ChartSheetPicture(string workbook)
         {
             Browser browser = new Browser(_site);
-            browser.Load(Workbooks.ChartSheet(), sheet: "2", right: "H20");
+            browser.Load(workbook, sheet: "2", right: "H20");
             Assert.Equal("", browser.Error());
             Dictionary<int, Tuple<int, string, string>> charts = Charts(browser);
             Assert.Equal(new[] { 0 }, charts.Keys);
             Assert.Equal(0, charts[0].Item1);
             using (System.Drawing.Image picture = System.Drawing.Image.FromFile(charts[0].Item3))
                 Assert.Equal(new[] { 480, 288 }, new[] { picture.Width, picture.Height });
+            return charts[0].Item3;
+        }
+
+        /// <summary>The heights of the picture's bars: the counts of pixels in colour (neither white, black nor grey) of its columns of pixels.</summary>
+        private static SortedSet<int> Bars(string file)
+        {
+            SortedSet<int> heights = new SortedSet<int>();
+            using (System.Drawing.Bitmap picture = new System.Drawing.Bitmap(file))
+                for (int x = 0; x < picture.Width; x++)
+                {
+                    int count = 0;
+                    for (int y = 0; y < picture.Height; y++)
+                    {
+                        System.Drawing.Color pixel = picture.GetPixel(x, y);
+                        if (pixel.R != pixel.G || pixel.G != pixel.B) count++;
+                    }
+                    if (count > 0) heights.Add(count);
+                }
+            return heights;
+        }
+
+        [Fact]
+        public void AChartSheetShowsItsChart()
+        {
+            // the chart sheet's chart plots the costs of sheet "Data": in the .xls copy its ranges name that sheet by 3-D references
+            SortedSet<int> bars = Bars(ChartSheetPicture(Workbooks.ChartSheet()));
+            Assert.True(bars.Count >= 5, string.Join(" ", bars));
+            Assert.Equal(bars, Bars(ChartSheetPicture(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "charts.xls"))));
         }
     }
 }

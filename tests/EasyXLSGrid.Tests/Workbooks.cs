@@ -131,6 +131,8 @@ namespace EasyXLSGrid.Tests
                 {
                     style.BorderLeft = style.BorderRight = style.BorderTop = style.BorderBottom = border;
                     style.LeftBorderColor = style.RightBorderColor = style.TopBorderColor = style.BottomBorderColor = IndexedColors.Blue.Index;
+                    // as other programs write it: the format names its border without applyBorder
+                    if (xlsx) ((XSSFCellStyle)style).GetCoreXf().applyBorder = false;
                 });
             }
             Cell(sheet, 30, 0).SetCellValue("merged");
@@ -216,7 +218,10 @@ namespace EasyXLSGrid.Tests
             }
         }
 
-        /// <summary>A PNG picture over B2:C5 and a JPEG one over E3:F6, with a few values; PNG pictures at K20 and H1, out of A1:H10.</summary>
+        /// <summary>
+        /// A PNG picture over B2:C5 and a JPEG one over E3:F6, with a few values; PNG pictures at K20 and H1, out of A1:H10.
+        /// In the .xlsx the first is anchored at its point of the sheet and the second at one cell, each with its size.
+        /// </summary>
         public static string Pictures(bool xlsx)
         {
             IWorkbook workbook = Create(xlsx);
@@ -234,7 +239,19 @@ namespace EasyXLSGrid.Tests
                 if (place[0] == 7) anchor.Dx1 = xlsx ? 40 * 9525 : 640;
                 drawing.CreatePicture(anchor, place[4]);
             }
-            return Save(workbook);
+            string path = Save(workbook);
+            if (xlsx)
+                using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.Open(path, System.IO.Compression.ZipArchiveMode.Update))
+                {
+                    // 2 columns of 61 pixels and 4 rows of 20 pixels; column A and row 1 before the first picture
+                    const string size = "<xdr:ext cx=\"1162050\" cy=\"762000\"/>";
+                    Regex anchor = new Regex("<xdr:twoCellAnchor[^>]*>(<xdr:from>.*?</xdr:from>)<xdr:to>.*?</xdr:to>(.*?)</xdr:twoCellAnchor>");
+                    string xml = anchor.Replace(Read(zip, "xl/drawings/drawing1.xml"), match => "<xdr:absoluteAnchor><xdr:pos x=\"581025\" y=\"190500\"/>" +
+                        size + match.Groups[2].Value + "</xdr:absoluteAnchor>", 1);
+                    Write(zip, "xl/drawings/drawing1.xml", anchor.Replace(xml, match => "<xdr:oneCellAnchor>" + match.Groups[1].Value + size +
+                        match.Groups[2].Value + "</xdr:oneCellAnchor>", 1));
+                }
+            return path;
         }
     
         private const string ChartSpace = "<c:chartSpace xmlns:c=\"http://schemas.openxmlformats.org/drawingml/2006/chart\" " +
@@ -311,7 +328,10 @@ namespace EasyXLSGrid.Tests
             using (StreamReader reader = new StreamReader(zip.GetEntry(name).Open())) return reader.ReadToEnd();
         }
 
-        /// <summary>The workbook of Charts with a second sheet, "Chart sheet", that is a chart sheet holding a column chart of the costs.</summary>
+        /// <summary>
+        /// The workbook of Charts with a second sheet, "Chart sheet", that is a chart sheet holding a column chart of the costs;
+        /// its drawing gives it no size, as openpyxl writes it.
+        /// </summary>
         public static string ChartSheet()
         {
             string path = Charts();
@@ -323,7 +343,7 @@ namespace EasyXLSGrid.Tests
                     Series(0, "C") + "<c:axId val=\"1\"/><c:axId val=\"2\"/></c:barChart>" + Axes));
                 Write(zip, "xl/drawings/drawing9.xml", "<xdr:wsDr xmlns:xdr=\"http://schemas.openxmlformats.org/drawingml/2006/spreadsheetDrawing\" " +
                     "xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\"><xdr:absoluteAnchor><xdr:pos x=\"0\" y=\"0\"/>" +
-                    "<xdr:ext cx=\"4572000\" cy=\"2743200\"/><xdr:graphicFrame><xdr:nvGraphicFramePr><xdr:cNvPr id=\"2\" name=\"Chart 1\"/><xdr:cNvGraphicFramePr/>" +
+                    "<xdr:ext cx=\"0\" cy=\"0\"/><xdr:graphicFrame><xdr:nvGraphicFramePr><xdr:cNvPr id=\"2\" name=\"Chart 1\"/><xdr:cNvGraphicFramePr/>" +
                     "</xdr:nvGraphicFramePr><xdr:xfrm><a:off x=\"0\" y=\"0\"/><a:ext cx=\"0\" cy=\"0\"/></xdr:xfrm><a:graphic><a:graphicData " +
                     "uri=\"http://schemas.openxmlformats.org/drawingml/2006/chart\"><c:chart xmlns:c=\"http://schemas.openxmlformats.org/drawingml/2006/chart\" " +
                     "xmlns:r=\"" + relationships + "\" r:id=\"rId1\"/></a:graphicData></a:graphic></xdr:graphicFrame><xdr:clientData/></xdr:absoluteAnchor></xdr:wsDr>");
