@@ -61,8 +61,9 @@ namespace EasyXLS.Charts
             {
                 XSSFPictureData picture = part as XSSFPictureData;
                 if (picture == null) return null;
-                images.Add(new ExcelImage(picture.Data));
-                return images[images.Count - 1];
+                ExcelImage image = new ExcelImage(picture.Data);
+                images.Add(image);
+                return image;
             });
         }
 
@@ -105,11 +106,8 @@ namespace EasyXLS.Charts
                     Int(from, "xdr:col", ns), Int(from, "xdr:row", ns), Int(to, "xdr:col", ns), Int(to, "xdr:row", ns)));
             else if (pos != null)
                 drawn.PlaceAt(sheet, (int)(long.Parse(pos.GetAttribute("x")) / 9525), (int)(long.Parse(pos.GetAttribute("y")) / 9525));
-            if (to == from && ext != null && long.Parse(ext.GetAttribute("cx")) > 0 && long.Parse(ext.GetAttribute("cy")) > 0)
-            {
-                drawn.Width = (int)(long.Parse(ext.GetAttribute("cx")) / 9525);
-                drawn.Height = (int)(long.Parse(ext.GetAttribute("cy")) / 9525);
-            }
+            if (to == from && ext != null)
+                drawn.Resize((int)(long.Parse(ext.GetAttribute("cx")) / 9525), (int)(long.Parse(ext.GetAttribute("cy")) / 9525));
         }
 
         private static string Val(XmlNode node, string path, XmlNamespaceManager ns, string fallback = "")

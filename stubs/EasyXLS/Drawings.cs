@@ -27,12 +27,15 @@ namespace EasyXLS.Drawings
             int width = right - HorizontalOffset, height = bottom - VerticalOffset;
             for (int c = anchor.Col1; c < anchor.Col2; c++) width += ColumnWidth(sheet, c);
             for (int r = anchor.Row1; r < anchor.Row2; r++) height += RowHeight(sheet, r);
-            // an anchor of no size keeps the default size
-            if (width > 0 && height > 0)
-            {
-                Width = width;
-                Height = height;
-            }
+            Resize(width, height);
+        }
+
+        /// <summary>Gives the object its size in pixels; a size of nothing keeps the default size.</summary>
+        internal void Resize(int width, int height)
+        {
+            if (width <= 0 || height <= 0) return;
+            Width = width;
+            Height = height;
         }
 
         /// <summary>Places the object at a point of the sheet, in pixels from the sheet's top left corner.</summary>
@@ -98,8 +101,9 @@ namespace EasyXLS.Drawings
                     foreach (HSSFShape shape in patriarch.Children)
                         if (shape is HSSFPicture && shape.Anchor is HSSFClientAnchor)
                         {
-                            images.Add(new ExcelImage(((HSSFPicture)shape).PictureData.Data));
-                            images[images.Count - 1].Place(sheet.Sheet, (HSSFClientAnchor)shape.Anchor);
+                            ExcelImage image = new ExcelImage(((HSSFPicture)shape).PictureData.Data);
+                            image.Place(sheet.Sheet, (HSSFClientAnchor)shape.Anchor);
+                            images.Add(image);
                         }
             }
             return images;
