@@ -263,8 +263,6 @@ namespace EasyXLSDemoApp.EasyXLSData
                     int firstCol = cond.getFirstColumn();
                     int lastCol = cond.getLastColumn();
 
-                    int[] thePosition = new int[] { firstRow, firstCol, lastRow, lastCol };
-
                     EasyXLSGridFormula gridFormula = new EasyXLSGridFormula();
                     for (int condIndex = 0; condIndex < cond.ConditionCount(); condIndex++)
                     {
@@ -275,6 +273,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                             case CONDITION_EXPRESSION:
 
                                 string formula0 = condFormat.getFirstFormula().Replace(" ", "");
+                                int[] thePosition = new int[] { firstRow, firstCol, lastRow, lastCol, condIndex };
                                 dynamicReferenceList.Add(thePosition, gridFormula.getDynamicReferenceFormula(firstRow, firstCol, lastRow, lastCol, formula0, gridDataDocument, excWorkSheet, xlsTable));
                                 break;
                         }
@@ -539,10 +538,10 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                                         double.TryParse(xlsTable.easy_getCellAt(row, col).getValue(), out comparisonA);
                                                                     }
 
-                                                                    if (!double.TryParse(formula1.Substring(equalIndex5 + 1), out comparisonB))
+                                                                    if (!double.TryParse(formula1.Substring(formula1.LastIndexOf('=') + 1), out comparisonB))
                                                                     {
 
-                                                                        string formula = formula1.Substring(equalIndex5 + 1);
+                                                                        string formula = formula1.Substring(formula1.LastIndexOf('=') + 1);
                                                                         int col = FormulaParser.get2DCellElements(formula)[0];
                                                                         int row = FormulaParser.get2DCellElements(formula)[1];
                                                                         double.TryParse(xlsTable.easy_getCellAt(row, col).getValue(), out comparisonB);
@@ -569,7 +568,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                                     if (!double.TryParse(formula1.Substring(formula1.LastIndexOf('=') + 1), out comparison7))
                                                                     {
 
-                                                                        string formula = formula1.Substring(equalIndex6 + 1);
+                                                                        string formula = formula1.Substring(formula1.LastIndexOf('=') + 1);
                                                                         int col = FormulaParser.get2DCellElements(formula)[0];
                                                                         int row = FormulaParser.get2DCellElements(formula)[1];
                                                                         double.TryParse(xlsTable.easy_getCellAt(row, col).getValue(), out comparison7);
@@ -582,7 +581,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                             break;
                                                         case CONDITION_EXPRESSION:
                                                             EasyXLSGridFormula gridFormula = new EasyXLSGridFormula();
-                                                            int[] thePosition = gridFormula.getTheRequiredList(rIndex, cIndex, dynamicReferenceList);
+                                                            int[] thePosition = gridFormula.getTheRequiredList(rIndex, cIndex, cIndex3, dynamicReferenceList);
 
                                                             EasyXLS.Util.List dynamicReferenceFormula = dynamicReferenceList[thePosition];
                                                             string expressionFormula = "";
@@ -616,7 +615,7 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                                                                 if (int.TryParse(string0, out intNumber))
                                                                 {
-                                                                    isBoolean = true;
+                                                                    isBoolean = intNumber != 0;
                                                                 }
 
                                                             }
@@ -1130,7 +1129,7 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                                                 string commentTooltip = "<div class='tooltip' style='" +
                                                     "color:rgb(" + fgRed + "," + fgGreen + "," + fgBlue + "); " +
-                                                    "font-family:" + font + "; " +
+                                                    "font-family:" + Server.HtmlEncode(font) + "; " +
                                                     "font-size:" + fontSize + "pt; " +
                                                     "font-weight:" + fontBold + "; " +
                                                     "font-style:" + fontItalic + "; " +
@@ -1287,7 +1286,6 @@ namespace EasyXLSDemoApp.EasyXLSData
         public string ReplaceForTooltip(string strTooltip)
         {
 
-            strTooltip = strTooltip.Replace("'", @"\'");
             strTooltip = Server.HtmlEncode(strTooltip);
             strTooltip = strTooltip.Replace("\r\n", @"<br>");
             strTooltip = strTooltip.Replace("\n", @"<br>");

@@ -73,7 +73,8 @@ namespace EasyXLSGrid.Tests
             Browser browser = Load(false);
             Assert.Contains("class=\"tdComment\"", browser.CellTags()[33][0]);
             Assert.Contains("comment.gif", browser.CellTags()[33][0]);
-            Assert.Matches("commented<div class='tooltip' style='[^']*font-family:Arial;[^']*'>a note</div>", browser.Html);
+            // the comment's font name holds quotes and brackets: it stays inside the style
+            Assert.Matches("commented<div class='tooltip' style='[^']*font-family:Arial&#39;&gt;&lt;i&gt;;[^']*'>a note</div>", browser.Html);
         }
 
         [Fact]

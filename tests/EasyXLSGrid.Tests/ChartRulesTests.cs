@@ -1,10 +1,13 @@
+using System.IO.Compression;
 using System.Web.UI.DataVisualization.Charting;
+using EasyXLS;
+using EasyXLS.Charts;
 using EasyXLSDemoApp.EasyXLSData;
 using Xunit;
 
 namespace EasyXLSGrid.Tests
 {
-    /// <summary>The chart rules the charts job rests on: the type mapping and the type families.</summary>
+    /// <summary>The chart rules the charts job rests on: the type mapping, the type families and the value axis.</summary>
     public class ChartRulesTests
     {
         private class Families : EasyXLSGridChart
@@ -14,6 +17,11 @@ namespace EasyXLSGrid.Tests
             public bool Bar(int type) { return IsBarChart(type); }
             public bool Stacked100(int type) { return Is100Stacked(type); }
             public bool ReversedLegend(int type) { return IsChartToReverseLegend(type); }
+            public Axis ValueAxis(ExcelDocument document, int chart)
+            {
+                ExcelChart excelChart = ((ExcelWorksheet)document.easy_getSheetAt(0)).easy_getChartAt(chart);
+                return configureYAxis(excelChart.easy_getValueYAxis(), excelChart.easy_getChartType(), excelChart.easy_getChartArea(), excelChart, document.getTheme());
+            }
         }
 
         [Fact]
@@ -46,6 +54,21 @@ namespace EasyXLSGrid.Tests
             Assert.True(families.Bar(10) && families.Bar(123) && !families.Bar(0));
             Assert.True(families.Stacked100(2) && families.Stacked100(52) && !families.Stacked100(1));
             Assert.True(families.ReversedLegend(30) && families.ReversedLegend(0) && !families.ReversedLegend(1));
+        }
+
+        [Fact]
+        public void AValueAxisKeepsItsFixedMinimum()
+        {
+            // the first chart's value axis starts at 20; the second's minimum is automatic
+            string path = Workbooks.Charts();
+            using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Update))
+                Workbooks.Write(zip, "xl/charts/chart1.xml", Workbooks.Read(zip, "xl/charts/chart1.xml").Replace(
+                    "<c:orientation val=\"minMax\"/></c:scaling><c:axPos val=\"l\"/>", "<c:orientation val=\"minMax\"/><c:min val=\"20\"/></c:scaling><c:axPos val=\"l\"/>"));
+            ExcelDocument document = new ExcelDocument();
+            document.easy_LoadXLSXFile(path);
+            Families chart = new Families();
+            Assert.Equal(20, chart.ValueAxis(document, 0).Minimum);
+            Assert.True(double.IsNaN(chart.ValueAxis(document, 1).Minimum));
         }
     }
 }

@@ -23,8 +23,8 @@ namespace EasyXLSGrid.Tests
             browser.Load(Workbooks.ConditionalFormats(xlsx), right: "K4");
             Assert.Equal("", browser.Error());
             List<List<string>> cells = browser.CellTags();
-            // per rule (columns B to J), which of the values 5, 10 and 15 meet it
-            string[] matches = { "010", "101", "010", "101", "001", "100", "011", "110", "011" };
+            // per rule (columns B to J; J has two formula rules), which of the values 5, 10 and 15 meet it
+            string[] matches = { "010", "101", "010", "101", "001", "100", "011", "110", "111" };
             for (int rule = 0; rule < matches.Length; rule++)
                 for (int row = 0; row < 3; row++)
                 {

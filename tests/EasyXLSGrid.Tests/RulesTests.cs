@@ -23,6 +23,8 @@ namespace EasyXLSGrid.Tests
             Assert.Equal("h:mm tt", EasyXLSGridFormat.FormatTheDateAndTime("h:mm AM/PM"));
             Assert.Equal("MMMM d, yyyy", EasyXLSGridFormat.FormatTheDateAndTime("[$-409]mmmm d, yyyy;@"));
             Assert.Equal("mm:ss", EasyXLSGridFormat.FormatTheDateAndTime("mm:ss"));
+            // elapsed time: the bracketed hours stay
+            Assert.Equal("H:mm:ss", EasyXLSGridFormat.FormatTheDateAndTime("[h]:mm:ss"));
             Assert.Equal("", EasyXLSGridFormat.FormatTheDateAndTime("#,##0.00"));
             Assert.Equal("", EasyXLSGridFormat.FormatTheDateAndTime("General"));
         }
@@ -58,15 +60,17 @@ namespace EasyXLSGrid.Tests
         [Fact]
         public void TheRangeHoldingACellGivesItsFormula()
         {
-            int[] first = { 1, 0, 2, 1 }, second = { 5, 5, 6, 6 };
+            // keys: {firstRow, firstCol, lastRow, lastCol, condition}; the first range has two formula conditions
+            int[] first = { 1, 0, 2, 1, 0 }, firstSecondCondition = { 1, 0, 2, 1, 1 }, second = { 5, 5, 6, 6, 0 };
             Dictionary<int[], EasyXLS.Util.List> formulas = new Dictionary<int[], EasyXLS.Util.List>
             {
-                { first, new EasyXLS.Util.List() }, { second, new EasyXLS.Util.List() }
+                { first, new EasyXLS.Util.List() }, { firstSecondCondition, new EasyXLS.Util.List() }, { second, new EasyXLS.Util.List() }
             };
             EasyXLSGridFormula gridFormula = new EasyXLSGridFormula();
-            Assert.Same(second, gridFormula.getTheRequiredList(6, 5, formulas));
-            Assert.Same(first, gridFormula.getTheRequiredList(1, 1, formulas));
-            Assert.Null(gridFormula.getTheRequiredList(3, 0, formulas));
+            Assert.Same(second, gridFormula.getTheRequiredList(6, 5, 0, formulas));
+            Assert.Same(first, gridFormula.getTheRequiredList(1, 1, 0, formulas));
+            Assert.Same(firstSecondCondition, gridFormula.getTheRequiredList(1, 1, 1, formulas));
+            Assert.Null(gridFormula.getTheRequiredList(3, 0, 0, formulas));
         }
 
         private static DataTable Styles(int rows, int cols, int width, int height)
@@ -119,6 +123,15 @@ namespace EasyXLSGrid.Tests
             Assert.Equal(new object[] { "r1c0", "r1c1", "r1c2", "" }, all.Rows[1].ItemArray);
             Assert.Equal(new object[] { "r2c0", "r2c1", "chart.png", "" }, all.Rows[2].ItemArray);
             Assert.Equal(new object[] { "", "", "", "" }, all.Rows[3].ItemArray);
+
+            // a chart inside the values keeps all of them; a chart table without charts gives the values
+            charts.Rows[0][0] = new ChartData("chart.png", 2, 2, 65, 21) { ColSpan = 1, RowSpan = 1 };
+            all = ChartData.CreateOne(values, charts, 1, 1);
+            Assert.Equal(new[] { 3, 3 }, new[] { all.Columns.Count, all.Rows.Count });
+            Assert.Equal(new object[] { "r2c0", "r2c1", "r2c2" }, all.Rows[2].ItemArray);
+            charts.Rows.Clear();
+            all = ChartData.CreateOne(values, charts, 1, 1);
+            Assert.Equal(new object[] { "r2c0", "r2c1", "r2c2" }, all.Rows[2].ItemArray);
         }
     }
 }

@@ -98,6 +98,11 @@ namespace EasyXLSGrid.Tests
             browser.Load(book, right: "H10");
             Assert.Equal(9, browser.Grid().Count);
             Assert.Equal(8, browser.Grid()[0].Count);
+
+            // a range past the last used row holds no rows: the pager has no next or last page
+            browser.Load(book, left: "A20", right: "H30", showPopulated: true);
+            Assert.Empty(browser.Grid());
+            Assert.DoesNotMatch("id=\"ucPager_lbn(Next|Last)\"[^>]*href", browser.Html);
         }
 
         [Fact]
@@ -110,6 +115,8 @@ namespace EasyXLSGrid.Tests
 
             browser.Load(text);
             Assert.Equal("Please select only xls or xlsx files ! ", browser.Error());
+            // a file of another type is not kept in the served folder
+            Assert.False(File.Exists(Path.Combine(Site.SessionFolder("EasyXLSFile", browser.Session), "notes.txt")));
             browser.Load(book, right: "");
             Assert.Equal("Please insert all 4 relevant values !", browser.Error());
             browser.Load(book, sheet: "one");
@@ -159,10 +166,9 @@ namespace EasyXLSGrid.Tests
             Assert.All(browser.CellTags(), row => Assert.Contains("class=\"table_td_DASH\"", row[0]));
             Assert.DoesNotContain("ucPager", browser.Html);
 
-            Browser print = new Browser(_site);
-            print.Get(PrintLink(browser));
-            Assert.Contains("class=\"table_DASH\"", print.Html);
-            Assert.Equal(120, print.Grid().Count);
+            browser.Get(PrintLink(browser));
+            Assert.Contains("class=\"table_DASH\"", browser.Html);
+            Assert.Equal(120, browser.Grid().Count);
         }
 
         [Fact]
@@ -172,14 +178,21 @@ namespace EasyXLSGrid.Tests
             browser.Load(Workbooks.Rows(120), right: "A120");
             browser.PostBack("ucPager$lbnNext");
 
-            Browser print = new Browser(_site);
-            print.Get(PrintLink(browser));
-            Assert.Equal("", print.Error());
-            Assert.Equal(50, print.Grid().Count);
-            Assert.Equal("row 51", print.Grid()[0][0]);
-            Assert.DoesNotContain("ucPager", print.Html);
-            Assert.DoesNotContain("lnkPrint", print.Html);
-            Assert.DoesNotContain("overflow", System.Text.RegularExpressions.Regex.Match(print.Html, "<div id=\"divScroll\"[^>]*>").Value);
+            // the link opens in the same browser, so in the same session
+            string link = PrintLink(browser);
+            browser.Get(link);
+            Assert.Equal("", browser.Error());
+            Assert.Equal(50, browser.Grid().Count);
+            Assert.Equal("row 51", browser.Grid()[0][0]);
+            Assert.DoesNotContain("ucPager", browser.Html);
+            Assert.DoesNotContain("lnkPrint", browser.Html);
+            Assert.DoesNotContain("overflow", System.Text.RegularExpressions.Regex.Match(browser.Html, "<div id=\"divScroll\"[^>]*>").Value);
+
+            // another session does not read this session's file
+            Browser other = new Browser(_site);
+            other.Get(link);
+            Assert.NotEqual("", other.Error());
+            Assert.Empty(other.Grid());
         }
     }
 }

@@ -139,7 +139,11 @@ namespace EasyXLSGrid.Tests
             sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(30, 31, 0, 2));
             IDrawing drawing = sheet.CreateDrawingPatriarch();
             IComment comment = drawing.CreateCellComment(workbook.GetCreationHelper().CreateClientAnchor());
-            comment.String = workbook.GetCreationHelper().CreateRichTextString("a note");
+            IRichTextString note = workbook.GetCreationHelper().CreateRichTextString("a note");
+            IFont noteFont = workbook.CreateFont();
+            noteFont.FontName = "Arial'><i>";
+            note.ApplyFont(noteFont);
+            comment.String = note;
             Cell(sheet, 33, 0).SetCellValue("commented");
             Cell(sheet, 33, 0).CellComment = comment;
             IRichTextString rich = workbook.GetCreationHelper().CreateRichTextString("red blue");
@@ -165,7 +169,7 @@ namespace EasyXLSGrid.Tests
     
         /// <summary>
         /// Values 5, 10 and 15 in B2:J4 (a column a rule) under headers; K1 holds 10. Rules: between 6 and 12, not between,
-        /// equal 10, not equal, greater than, less than, greater or equal to $K$1, less or equal, and the formula $B2>7 over J2:J4.
+        /// equal 10, not equal, greater than, less than, greater or equal to $K$1, less or equal, and the formulas $B2>7 and $B2<7 over J2:J4.
         /// Each colours the matching cells red, bold and blue, with a bottom border.
         /// </summary>
         public static string ConditionalFormats(bool xlsx)
@@ -189,7 +193,8 @@ namespace EasyXLSGrid.Tests
                 formats.CreateConditionalFormattingRule(ComparisonOperator.LessThan, "10"),
                 formats.CreateConditionalFormattingRule(ComparisonOperator.GreaterThanOrEqual, "$K$1"),
                 formats.CreateConditionalFormattingRule(ComparisonOperator.LessThanOrEqual, "10"),
-                formats.CreateConditionalFormattingRule("$B2>7")
+                formats.CreateConditionalFormattingRule("$B2>7"),
+                formats.CreateConditionalFormattingRule("$B2<7")
             };
             for (int i = 0; i < rules.Length; i++)
             {
@@ -202,8 +207,11 @@ namespace EasyXLSGrid.Tests
                 IBorderFormatting border = rules[i].CreateBorderFormatting();
                 border.BorderBottom = BorderStyle.Thin;
                 border.BottomBorderColor = IndexedColors.Green.Index;
-                formats.AddConditionalFormatting(new[] { new NPOI.SS.Util.CellRangeAddress(1, 3, i + 1, i + 1) }, rules[i]);
             }
+            for (int i = 0; i < 8; i++)
+                formats.AddConditionalFormatting(new[] { new NPOI.SS.Util.CellRangeAddress(1, 3, i + 1, i + 1) }, rules[i]);
+            // the two formula rules share the range J2:J4
+            formats.AddConditionalFormatting(new[] { new NPOI.SS.Util.CellRangeAddress(1, 3, 9, 9) }, rules[8], rules[9]);
             return Save(workbook);
         }
     
@@ -316,14 +324,14 @@ namespace EasyXLSGrid.Tests
             return path;
         }
     
-        private static void Write(System.IO.Compression.ZipArchive zip, string name, string text)
+        public static void Write(System.IO.Compression.ZipArchive zip, string name, string text)
         {
             System.IO.Compression.ZipArchiveEntry old = zip.GetEntry(name);
             if (old != null) old.Delete();
             using (StreamWriter writer = new StreamWriter(zip.CreateEntry(name).Open())) writer.Write(text);
         }
 
-        private static string Read(System.IO.Compression.ZipArchive zip, string name)
+        public static string Read(System.IO.Compression.ZipArchive zip, string name)
         {
             using (StreamReader reader = new StreamReader(zip.GetEntry(name).Open())) return reader.ReadToEnd();
         }

@@ -54,7 +54,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
             ddlPagerRecordsPerPage.Items.Clear();
             for (i = 5; i <= 50; i += 5)
             {
-                if (PagerRecordsPerPage < i && pageSizeInAdded == false)
+                if (PagerRecordsPerPage < i && pageSizeInAdded == false && ddlPagerRecordsPerPage.Items.FindByValue(PagerRecordsPerPage.ToString()) == null)
                 {
                     ddlPagerRecordsPerPage.Items.Insert(j, new System.Web.UI.WebControls.ListItem(PagerRecordsPerPage.ToString(), PagerRecordsPerPage.ToString()));
                     j++;
@@ -65,7 +65,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
             }
             for (i = 100; i <= 500; i += 400)
             {
-                if (PagerRecordsPerPage < i && pageSizeInAdded == false)
+                if (PagerRecordsPerPage < i && pageSizeInAdded == false && ddlPagerRecordsPerPage.Items.FindByValue(PagerRecordsPerPage.ToString()) == null)
                 {
                     ddlPagerRecordsPerPage.Items.Insert(j, new System.Web.UI.WebControls.ListItem(PagerRecordsPerPage.ToString(), PagerRecordsPerPage.ToString()));
                     j++;
@@ -105,7 +105,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                 lbnPrevious.Enabled = true;
                 imgPagerPrevious.ImageUrl = "../EasyXLSImage/previous.gif";
             }
-            if (PagerUserPageNo == PagerPageNo)
+            if (PagerUserPageNo >= PagerPageNo)
             {
                 lbnNext.Enabled = false;
                 imgPagerNext.ImageUrl = "../EasyXLSImage/nextD.gif";
@@ -125,7 +125,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
             //Show which of the records are
             int firstDisplay = (PagerUserPageNo - 1) * PagerRecordsPerPage + 1;
             int lastDisplay = 0;
-            if (PagerUserPageNo == PagerPageNo)
+            if (PagerUserPageNo >= PagerPageNo)
                 lastDisplay = PagerTotalNoRecords;
             else
                 lastDisplay = PagerUserPageNo * PagerRecordsPerPage;

@@ -104,7 +104,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                     isPrinting = Int32.Parse(Request.QueryString["Print"].ToString());
 
                 if (Request.QueryString["FileName"] != null)
-                    isFileName = Request.QueryString["FileName"].ToString();
+                    isFileName = Server.MapPath("~/EasyXLSFile/" + Session.SessionID + "/" + System.IO.Path.GetFileName(Request.QueryString["FileName"].ToString()));
 
                 if (Request.QueryString["SheetNumber"] != null)
                     isSheetNumber = Int32.Parse(Request.QueryString["SheetNumber"].ToString());
@@ -159,7 +159,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                     isDashboard = true;
                 divPager.Visible = true;
 
-                filePath = isPrinting == 1 ? isFileName : Server.MapPath(hidFileName.Value);
+                filePath = isPrinting == 1 ? isFileName : Server.MapPath("~/EasyXLSFile/" + Session.SessionID + "/" + System.IO.Path.GetFileName(hidFileName.Value));
                 if ((filePath.Substring(filePath.LastIndexOf(".") + 1) != "xls") &&
                         (filePath.Substring(filePath.LastIndexOf(".") + 1) != "xlsx"))
                 {
@@ -348,7 +348,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
         {
             string source = fileURL;
             string extension = source.Substring(source.LastIndexOf('.') + 1);
-            string myfileName = fileURL.Substring(fileURL.LastIndexOf('\\') + 1);
+            string myfileName = System.IO.Path.GetFileName(fileURL.Substring(fileURL.LastIndexOf('\\') + 1));
             string saveFileName = myfileName.Replace(" ", "");
 
             // save the new file on the server
@@ -368,8 +368,9 @@ namespace EasyXLSDemoApp.EasyXLSGrid
             //before saving the file, first we determine wheter it actually is a physical path on the client computer or an url pointing to the server
             if (txtBoxFileUrl.PostedFile.FileName != "")
             {
-                //the path is physical - the file is uploaded on the server 
-                txtBoxFileUrl.PostedFile.SaveAs(thePath);
+                //the path is physical - the file is uploaded on the server, if it is an Excel file
+                if (extension == "xls" || extension == "xlsx")
+                    txtBoxFileUrl.PostedFile.SaveAs(thePath);
             }
             else
             {

@@ -123,8 +123,10 @@ namespace EasyXLSDemoApp.EasyXLSData
 
             int[] maxValue = new int[2];
 
-            maxRowSpan = ((ChartData)dtCharts.Rows[chartRowIdxForRowSpan][chartColIdxForRowSpan]).RowSpan;
-            maxColSpan = ((ChartData)dtCharts.Rows[chartRowIdxForColSpan][chartColIdxForColSpan]).ColSpan;
+            if (chartRowIdxForRowSpan >= 0)
+                maxRowSpan = ((ChartData)dtCharts.Rows[chartRowIdxForRowSpan][chartColIdxForRowSpan]).RowSpan;
+            if (chartRowIdxForColSpan >= 0)
+                maxColSpan = ((ChartData)dtCharts.Rows[chartRowIdxForColSpan][chartColIdxForColSpan]).ColSpan;
 
             maxValue[0] = maxRowSpan;
             maxValue[1] = maxColSpan;
@@ -219,8 +221,8 @@ namespace EasyXLSDemoApp.EasyXLSData
             int maxColumnCount = 0;
             int maxRowCount = 0;
 
-            maxColumnCount = maxColPosWithSpan > dtValCol ? maxColPosWithSpan : dtValCol;
-            maxRowCount = maxRowPosWithSpan > dtValRow ? maxRowPosWithSpan : dtValRow;
+            maxColumnCount = maxColPosWithSpan > cellLeftCornerX + dtValCol ? maxColPosWithSpan : cellLeftCornerX + dtValCol;
+            maxRowCount = maxRowPosWithSpan > cellLeftCornerY + dtValRow ? maxRowPosWithSpan : cellLeftCornerY + dtValRow;
 
             //Add columns
             for (int i = cellLeftCornerX; i < maxColumnCount; i++)

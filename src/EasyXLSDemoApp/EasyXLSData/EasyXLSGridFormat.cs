@@ -33,7 +33,8 @@ namespace EasyXLSDemoApp.EasyXLSData
                 return "";
 
             // only the first section of the format (the one for positive values) counts
-            string section = excelFormat.Split(';')[0];
+            // elapsed time ([h], [mm], [ss]) is written as plain hours, minutes and seconds
+            string section = System.Text.RegularExpressions.Regex.Replace(excelFormat.Split(';')[0], @"\[([hHmMsS]+)\]", "$1");
             bool twelveHours = section.ToUpper().Contains("AM/PM") || section.ToUpper().Contains("A/P");
             StringBuilder result = new StringBuilder();
             bool isDateOrTime = false;

@@ -64,17 +64,18 @@ namespace EasyXLSDemoApp.EasyXLSData
         }
 
         /// <summary>
-        /// This method returns the key, {firstRow, firstCol, lastRow, lastCol}, whose range holds the cell.
+        /// This method returns the key, {firstRow, firstCol, lastRow, lastCol, condition}, whose range holds the cell, for the condition.
         /// </summary>
         /// <param name="row">the cell's row.</param>
         /// <param name="col">the cell's column.</param>
-        /// <param name="dictionary">the formulas' pieces by their ranges.</param>
+        /// <param name="condition">the condition's index in its conditional formatting.</param>
+        /// <param name="dictionary">the formulas' pieces by their ranges and conditions.</param>
         /// <returns>the key whose range holds the cell, null where none does.</returns>
-        public int[] getTheRequiredList(int row, int col, Dictionary<int[], EasyXLS.Util.List> dictionary)
+        public int[] getTheRequiredList(int row, int col, int condition, Dictionary<int[], EasyXLS.Util.List> dictionary)
         {
             foreach (int[] key in dictionary.Keys)
             {
-                if (key[0] <= row && row <= key[2] && key[1] <= col && col <= key[3])
+                if (key[0] <= row && row <= key[2] && key[1] <= col && col <= key[3] && key[4] == condition)
                     return key;
             }
             return null;

@@ -191,6 +191,7 @@ namespace EasyXLSDemoApp.EasyXLSData
             }
             catch (Exception)
             {
+                throw;
             }
             if (isXLSXFile)
                 xlsBook = xlsxBook;
@@ -659,10 +660,10 @@ namespace EasyXLSDemoApp.EasyXLSData
         {
             FontStyle objFontStyle = FontStyle.Regular;
 
-            if (fontFormat.IsBold()) objFontStyle = FontStyle.Bold;
-            if (fontFormat.IsItalic()) objFontStyle = FontStyle.Italic;
-            if (fontFormat.IsStrikethrough()) objFontStyle = FontStyle.Strikeout;
-            if (fontFormat.getUnderlineStyle() != "none") objFontStyle = FontStyle.Underline;
+            if (fontFormat.IsBold()) objFontStyle |= FontStyle.Bold;
+            if (fontFormat.IsItalic()) objFontStyle |= FontStyle.Italic;
+            if (fontFormat.IsStrikethrough()) objFontStyle |= FontStyle.Strikeout;
+            if (fontFormat.getUnderlineStyle() != "none") objFontStyle |= FontStyle.Underline;
 
             return objFontStyle;
         }
@@ -734,9 +735,9 @@ namespace EasyXLSDemoApp.EasyXLSData
 
             switch (horizontalAlignment)
             {
-                case "left": contentAlignment = ContentAlignment.TopLeft; break;
-                case "center": contentAlignment = ContentAlignment.TopCenter; break;
-                case "right": contentAlignment = ContentAlignment.TopRight; break;
+                case "left": contentAlignment = verticalAlignment == "bottom" ? ContentAlignment.BottomLeft : verticalAlignment == "middle" ? ContentAlignment.MiddleLeft : ContentAlignment.TopLeft; break;
+                case "center": contentAlignment = verticalAlignment == "bottom" ? ContentAlignment.BottomCenter : verticalAlignment == "middle" ? ContentAlignment.MiddleCenter : ContentAlignment.TopCenter; break;
+                case "right": contentAlignment = verticalAlignment == "bottom" ? ContentAlignment.BottomRight : verticalAlignment == "middle" ? ContentAlignment.MiddleRight : ContentAlignment.TopRight; break;
 
                 case "leftmiddle": contentAlignment = ContentAlignment.MiddleLeft; break;
                 case "centermiddle": contentAlignment = ContentAlignment.MiddleCenter; break;
@@ -1272,7 +1273,7 @@ namespace EasyXLSDemoApp.EasyXLSData
 
             // Minor Tick Marks
             xAxis.MinorTickMark.TickMarkStyle = getTickMarkStyle(xlsXAxis.getMinorTickMarkType());
-            if (xAxis.MajorTickMark.TickMarkStyle != TickMarkStyle.None)
+            if (xAxis.MinorTickMark.TickMarkStyle != TickMarkStyle.None)
             {
                 xAxis.MinorTickMark.Enabled = true;
                 xAxis.MinorTickMark.LineColor = getObjectLineColor(axisLineColorFormat, xlsTheme, -1);
@@ -1484,7 +1485,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                 yAxis.Maximum = xlsYAxis.getMaximumValue();
             }
 
-            if (xlsYAxis.IsAutomaticMinimumValue())
+            if (!xlsYAxis.IsAutomaticMinimumValue())
             {
                 yAxis.Minimum = xlsYAxis.getMinimumValue();
             }
@@ -1779,7 +1780,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                 {
                     xAxis.MajorTickMark.TickMarkStyle = TickMarkStyle.OutsideArea;
                 }
-                if (xAxis.MajorTickMark.TickMarkStyle == TickMarkStyle.OutsideArea)
+                else if (xAxis.MajorTickMark.TickMarkStyle == TickMarkStyle.OutsideArea)
                 {
                     xAxis.MajorTickMark.TickMarkStyle = TickMarkStyle.AcrossAxis;
                 }
@@ -1793,7 +1794,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                     {
                         yAxis.MajorTickMark.TickMarkStyle = TickMarkStyle.OutsideArea;
                     }
-                    if (yAxis.MajorTickMark.TickMarkStyle == TickMarkStyle.OutsideArea)
+                    else if (yAxis.MajorTickMark.TickMarkStyle == TickMarkStyle.OutsideArea)
                     {
                         yAxis.MajorTickMark.TickMarkStyle = TickMarkStyle.InsideArea;
                     }
@@ -2458,7 +2459,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                         {
                             if ((((k - 1) * ychartAxisInterval) <= yAxisValues[j]) && (yAxisValues[j] < (k * ychartAxisInterval)) && xAxisValues[j] == double.Parse(values[i].ToString()))
                             {
-                                valuesSum = yAxisValues[j];
+                                valuesSum += yAxisValues[j];
                                 valuesCount++;
                             }
                         }
@@ -2575,7 +2576,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                     EasyXLS.Themes.ThemeColor color1Theme = (EasyXLS.Themes.ThemeColor)color1.Color;
                     EasyXLS.Themes.ThemeColor color2Theme = (EasyXLS.Themes.ThemeColor)color2.Color;
                     webChart.BackColor = color1Theme.getColorForTheme(xlTheme);
-                    webChartArea.BackSecondaryColor = color2Theme.getColorForTheme(xlTheme);
+                    webChart.BackSecondaryColor = color2Theme.getColorForTheme(xlTheme);
                 }
                 else
                 {
@@ -2689,6 +2690,8 @@ namespace EasyXLSDemoApp.EasyXLSData
                         }
 
                         b.Save(pathForImageDirectory, System.Drawing.Imaging.ImageFormat.Png);
+                        b.Dispose();
+                        img.Dispose();
                         sizeArrayH[l] = objExcelImage.getHeight();
                         sizeArrayW[l] = objExcelImage.getWidth();
                     }

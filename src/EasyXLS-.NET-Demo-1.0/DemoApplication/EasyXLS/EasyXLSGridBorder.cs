@@ -163,7 +163,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                     style1 += "border-right-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                                         ";" +
                                        "border-right-style:" +
-                                        "1px" +
+                                        GetTheBorderStyle(1, "right") +
                                         ";";
                                     grRow.Cells[cellIdx - 1].Attributes["style"] = RemoveRepeatedStyles(style1);
                                 }
@@ -181,7 +181,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                     if (styleBorderTop == 0 && !backColor.IsEmpty)
                     {
 
-                        if (rowNo - 1 > 0)
+                        if (rowNo > 0)
                         {
                         
                             if (rowNo - 1 < grvXLS.Rows.Count)
@@ -204,7 +204,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                     style1 += "border-bottom-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                                                         ";" +
                                                         "border-bottom-style:" +
-                                                        "1px" +
+                                                        GetTheBorderStyle(1, "bottom") +
                                                         ";";
                                                     grvXLS.Rows[rowNo - 1].Cells[cellIdx].Attributes["style"] = RemoveRepeatedStyles(style1);
                                                 }
@@ -234,7 +234,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                         borderStyles += "border-left-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                             ";" +
                             "border-left-style:" +
-                            "1px" +
+                            GetTheBorderStyle(1, "left") +
                             ";";
                     }
                 }
@@ -254,7 +254,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                         borderStyles += "border-right-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                             ";" +
                             "border-right-style:" +
-                            "1px" +
+                            GetTheBorderStyle(1, "right") +
                             ";";
                     }
                 }
@@ -273,7 +273,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                         borderStyles += "border-top-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                             ";" +
                             "border-top-style:" +
-                            "1px" +
+                            GetTheBorderStyle(1, "top") +
                             ";";
                     }
                 }
@@ -292,7 +292,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                         borderStyles += "border-bottom-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                             ";" +
                             "border-bottom-style:" +
-                            "1px" +
+                            GetTheBorderStyle(1, "bottom") +
                             ";";
                     }
                 }
@@ -356,7 +356,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                     style1 += "border-bottom-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                                                         ";" +
                                                         "border-bottom-style:" +
-                                                        "1px" +
+                                                        GetTheBorderStyle(1, "bottom") +
                                                         ";";
                                                     grvXLS.Rows[rowNo - 1].Cells[cellIdx + mergeCellsNo - thisMergeCol].Attributes["style"] = RemoveRepeatedStyles(style1);
                                                 }
@@ -366,7 +366,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                     style1 += "border-bottom-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                                                         ";" +
                                                         "border-bottom-style:" +
-                                                        "1px" +
+                                                        GetTheBorderStyle(1, "bottom") +
                                                         ";";
                                                 grvXLS.Rows[rowNo - 1].Cells[cellIdx].Attributes["style"] = RemoveRepeatedStyles(style1);
                                                 }
@@ -403,7 +403,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                             style1 += "border-right-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                                                 ";" +
                                                "border-right-style:" +
-                                                "1px" +
+                                                GetTheBorderStyle(1, "right") +
                                                 ";";
                                             grRow.Cells[cellIdx - 1].Attributes["style"] = RemoveRepeatedStyles(style1);
                                         }
@@ -438,7 +438,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                 borderStyles += "border-left-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                                     ";" +
                                     "border-left-style:" +
-                                    "1px" +
+                                    GetTheBorderStyle(1, "left") +
                                     ";";
 
                             }
@@ -479,7 +479,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                     borderStyles += "border-right-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                                         ";" +
                                         "border-right-style:" +
-                                        "1px" +
+                                        GetTheBorderStyle(1, "right") +
                                         ";";
                                 }
                             }
@@ -500,7 +500,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                 borderStyles += "border-top-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                                     ";" +
                                     "border-top-style:" +
-                                    "1px" +
+                                    GetTheBorderStyle(1, "top") +
                                     ";";
                             }
                         }
@@ -519,7 +519,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                 borderStyles += "border-bottom-color:rgb(" + backColor.R + "," + backColor.G + "," + backColor.B + ")" +
                                     ";" +
                                     "border-bottom-style:" +
-                                    "1px" +
+                                    GetTheBorderStyle(1, "bottom") +
                                     ";";
 
                             }
@@ -811,7 +811,7 @@ namespace EasyXLSDemoApp.EasyXLSData
             bool strikethrough = style.IsStrikethrough();
             if (strikethrough)
             {
-                fontAttr += "text-decoration: line-through;";
+                fontAttr += "text-decoration: " + (underline == 1 ? "underline " : "") + "line-through;";
             }
 
             bool wrap = style.IsWrap();
