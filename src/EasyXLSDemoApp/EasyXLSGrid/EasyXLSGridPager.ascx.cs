@@ -153,12 +153,12 @@ namespace EasyXLSDemoApp.EasyXLSGrid
         protected void ddlPagerRecordsPerPage_SelectedIndexChanged(object sender, EventArgs e)
         {
             int pagerRecordsPerPage = 100000;//default max pager
-            Int32.TryParse(ddlPagerRecordsPerPage.SelectedItem.Value.ToString(), out pagerRecordsPerPage);
+            Int32.TryParse(ddlPagerRecordsPerPage.SelectedItem.Value, out pagerRecordsPerPage);
             PagerRecordsPerPage = pagerRecordsPerPage;
 
-            MethodInfo potoType = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
-            if (potoType != null)
-                potoType.Invoke(this.Page, new object[2] { PagerRecordsPerPage, PagerUserPageNo - 1 });
+            MethodInfo reloadTheGridView = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
+            if (reloadTheGridView != null)
+                reloadTheGridView.Invoke(this.Page, new object[2] { PagerRecordsPerPage, PagerUserPageNo - 1 });
 
             int i = PagerTotalNoRecords / PagerRecordsPerPage; //So many pages
             if (PagerTotalNoRecords % PagerRecordsPerPage > 0)
@@ -177,52 +177,52 @@ namespace EasyXLSDemoApp.EasyXLSGrid
         protected void ddlPagerPage_SelectedIndexChanged(object sender, EventArgs e)
         {
             int pagerUserPageNo = 0;
-            Int32.TryParse(ddlPagerPage.SelectedItem.Value.ToString(), out pagerUserPageNo);
-            PagerRecordsPerPage = int.Parse(ddlPagerRecordsPerPage.SelectedItem.Value.ToString());
+            Int32.TryParse(ddlPagerPage.SelectedItem.Value, out pagerUserPageNo);
+            PagerRecordsPerPage = int.Parse(ddlPagerRecordsPerPage.SelectedItem.Value);
 
-            MethodInfo potoType = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
-            if (potoType != null)
-                potoType.Invoke(this.Page, new object[2] { PagerRecordsPerPage, pagerUserPageNo - 1 });
+            MethodInfo reloadTheGridView = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
+            if (reloadTheGridView != null)
+                reloadTheGridView.Invoke(this.Page, new object[2] { PagerRecordsPerPage, pagerUserPageNo - 1 });
 
-            PagerUserPageNo = int.Parse(ddlPagerPage.SelectedItem.Value.ToString());
+            PagerUserPageNo = int.Parse(ddlPagerPage.SelectedItem.Value);
 
             ShowCustomPager();
         }
         protected void lbnFirst_Click(object sender, EventArgs e)
         {
             PagerUserPageNo = 1;
-            PagerRecordsPerPage = int.Parse(ddlPagerRecordsPerPage.SelectedItem.Value.ToString());
+            PagerRecordsPerPage = int.Parse(ddlPagerRecordsPerPage.SelectedItem.Value);
 
-            MethodInfo potoType = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
-            if (potoType != null)
-                potoType.Invoke(this.Page, new object[2] { PagerRecordsPerPage, PagerUserPageNo - 1 });
+            MethodInfo reloadTheGridView = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
+            if (reloadTheGridView != null)
+                reloadTheGridView.Invoke(this.Page, new object[2] { PagerRecordsPerPage, PagerUserPageNo - 1 });
 
             ShowCustomPager();
         }
         protected void lbnPrevious_Click(object sender, EventArgs e)
         {
-            PagerUserPageNo = int.Parse(ddlPagerPage.SelectedItem.Value.ToString()); //Display the page
+            PagerUserPageNo = int.Parse(ddlPagerPage.SelectedItem.Value); //Display the page
             PagerUserPageNo = PagerUserPageNo - 1;
 
-            PagerRecordsPerPage = int.Parse(ddlPagerRecordsPerPage.SelectedItem.Value.ToString());
+            PagerRecordsPerPage = int.Parse(ddlPagerRecordsPerPage.SelectedItem.Value);
 
-            MethodInfo potoType = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
-            if (potoType != null)
-                potoType.Invoke(this.Page, new object[2] { PagerRecordsPerPage, PagerUserPageNo - 1 });
+            MethodInfo reloadTheGridView = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
+            if (reloadTheGridView != null)
+                reloadTheGridView.Invoke(this.Page, new object[2] { PagerRecordsPerPage, PagerUserPageNo - 1 });
 
             ShowCustomPager();
 
         }
         protected void lbnNext_Click(object sender, EventArgs e)
         {
-            PagerUserPageNo = int.Parse(ddlPagerPage.SelectedItem.Value.ToString()); //Display the page
+            PagerUserPageNo = int.Parse(ddlPagerPage.SelectedItem.Value); //Display the page
             PagerUserPageNo = PagerUserPageNo + 1;
 
-            PagerRecordsPerPage = int.Parse(ddlPagerRecordsPerPage.SelectedItem.Value.ToString());
+            PagerRecordsPerPage = int.Parse(ddlPagerRecordsPerPage.SelectedItem.Value);
 
-            MethodInfo potoType = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
-            if (potoType != null)
-                potoType.Invoke(this.Page, new object[2] { PagerRecordsPerPage, PagerUserPageNo - 1 });
+            MethodInfo reloadTheGridView = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
+            if (reloadTheGridView != null)
+                reloadTheGridView.Invoke(this.Page, new object[2] { PagerRecordsPerPage, PagerUserPageNo - 1 });
 
 
             ShowCustomPager();
@@ -234,11 +234,11 @@ namespace EasyXLSDemoApp.EasyXLSGrid
 
             PagerUserPageNo = PagerPageNo;
 
-            PagerRecordsPerPage = int.Parse(ddlPagerRecordsPerPage.SelectedItem.Value.ToString());
+            PagerRecordsPerPage = int.Parse(ddlPagerRecordsPerPage.SelectedItem.Value);
 
-            MethodInfo potoType = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
-            if (potoType != null)
-                potoType.Invoke(this.Page, new object[2] { PagerRecordsPerPage, PagerUserPageNo - 1 });
+            MethodInfo reloadTheGridView = this.Page.GetType().GetMethod("ReloadTheGridView", BindingFlags.Instance | BindingFlags.Public);
+            if (reloadTheGridView != null)
+                reloadTheGridView.Invoke(this.Page, new object[2] { PagerRecordsPerPage, PagerUserPageNo - 1 });
 
             ShowCustomPager();
         }
