@@ -89,7 +89,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
         {
             if (Request.QueryString["IsDashboard"] != null)
             {
-                isDashboard = Request.QueryString["IsDashboard"].ToString();
+                isDashboard = Request.QueryString["IsDashboard"];
                 checkDashboard = bool.Parse(isDashboard);
             }
 
@@ -101,32 +101,32 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                 #region Settings For Print Mode
 
                 if (Request.QueryString["Print"] != null)
-                    isPrinting = Int32.Parse(Request.QueryString["Print"].ToString());
+                    isPrinting = Int32.Parse(Request.QueryString["Print"]);
 
                 if (Request.QueryString["FileName"] != null)
-                    isFileName = Server.MapPath("~/EasyXLSFile/" + Session.SessionID + "/" + System.IO.Path.GetFileName(Request.QueryString["FileName"].ToString()));
+                    isFileName = Server.MapPath("~/EasyXLSFile/" + Session.SessionID + "/" + System.IO.Path.GetFileName(Request.QueryString["FileName"]));
 
                 if (Request.QueryString["SheetNumber"] != null)
-                    isSheetNumber = Int32.Parse(Request.QueryString["SheetNumber"].ToString());
+                    isSheetNumber = Int32.Parse(Request.QueryString["SheetNumber"]);
 
                 if (Request.QueryString["LeftCorner"] != null)
-                    isLeftCorner = Request.QueryString["LeftCorner"].ToString();
+                    isLeftCorner = Request.QueryString["LeftCorner"];
 
                 if (Request.QueryString["RightCorner"] != null)
-                    isRightCorner = Request.QueryString["RightCorner"].ToString();
+                    isRightCorner = Request.QueryString["RightCorner"];
 
                 if (Request.QueryString["ShowPopulated"] != null)
-                    isShowPopulated = Request.QueryString["ShowPopulated"].ToString();
+                    isShowPopulated = Request.QueryString["ShowPopulated"];
 
                 if (Request.QueryString["PageSize"] != null)
-                    isPageSize = Int32.Parse(Request.QueryString["PageSize"].ToString());
+                    isPageSize = Int32.Parse(Request.QueryString["PageSize"]);
 
                 if (Request.QueryString["PageNo"] != null)
-                    isPageNo = Int32.Parse(Request.QueryString["PageNo"].ToString());
+                    isPageNo = Int32.Parse(Request.QueryString["PageNo"]);
 
                 if (Request.QueryString["IsDashboard"] != null)
                 {
-                    isDashboard = Request.QueryString["IsDashboard"].ToString();
+                    isDashboard = Request.QueryString["IsDashboard"];
                     checkDashboard = bool.Parse(isDashboard);
                 }
                 grvEasyXLSGrid.PageIndex = 0;
@@ -267,7 +267,6 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                     catch (Exception ex)
                     {
                         divScroll.Visible = false;
-                        string mssg = ex.Message;
                         this.setError("Please review your settings above. The error you encountered is : '" + ex.Message + "'.");
                     }
                     if (isDashboard)
@@ -305,7 +304,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                 int j = 0;
                 foreach (TableCell item in e.Row.Cells)
                 {
-                    int colWidth = 65;
+                    int colWidth = EasyXLSGridData.emptyCellWidth;
 
                     if (j < gridData.dtStyles.Columns.Count)
                     {
@@ -325,7 +324,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
             {
                 GridView sourceGridView = (GridView)sender;
 
-                int rowHeight = 21;
+                int rowHeight = EasyXLSGridData.emptyCellHeight;
                 if ((e.Row.RowIndex < gridData.dtStyles.Rows.Count) && 0 < gridData.dtStyles.Columns.Count)
                 {
                     rowHeight = (((EasyXLSDemoApp.EasyXLSGrid.CellStyleData)(gridData.dtStyles.Rows[e.Row.RowIndex][0])).XlsHeight);
@@ -375,8 +374,8 @@ namespace EasyXLSDemoApp.EasyXLSGrid
             else
             {
                 //the path is on the server- copy it into the directory
-                System.IO.FileInfo fil1 = new System.IO.FileInfo(fileURL);
-                fil1.CopyTo(thePath,true);
+                System.IO.FileInfo sourceFile = new System.IO.FileInfo(fileURL);
+                sourceFile.CopyTo(thePath,true);
             }
 
             return saveFileName;
