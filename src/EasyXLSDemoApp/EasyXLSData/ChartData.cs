@@ -201,12 +201,12 @@ namespace EasyXLSDemoApp.EasyXLSData
 
             DataTable dt = new DataTable();
             int[] maxValue = FindTheLastRowAndColumn(dtCharts);
-            int maxPosRowIdx = maxValue[1];
-            int maxPosColIdx = maxValue[2];
-            int maxPosRowIdxI = maxValue[4];
-            int maxPosColIdxJ = maxValue[5];
+            int maxRowPosRowIdx = maxValue[1];
+            int maxRowPosColIdx = maxValue[2];
+            int maxColPosRowIdx = maxValue[4];
+            int maxColPosColIdx = maxValue[5];
 
-            int[] maxSpan = FindTheMaximumSpan(dtCharts, maxPosRowIdx, maxPosColIdx, maxPosRowIdxI, maxPosColIdxJ);
+            int[] maxSpan = FindTheMaximumSpan(dtCharts, maxRowPosRowIdx, maxRowPosColIdx, maxColPosRowIdx, maxColPosColIdx);
             int maxRowPos = maxValue[0];
             int maxColPos = maxValue[3];
             int maxChartRowSpan = maxSpan[0];
@@ -266,11 +266,11 @@ namespace EasyXLSDemoApp.EasyXLSData
             int chartColSpan = 0;
             while (chartWidthBack >= 0)
             {
-                int height = emptyCellWidth;
+                int width = emptyCellWidth;
                 if (colNo + col < dtStyles.Columns.Count && rowNo < dtStyles.Rows.Count)
-                    height = ((CellStyleData)dtStyles.Rows[rowNo][colNo + col]).XlsWidth;
+                    width = ((CellStyleData)dtStyles.Rows[rowNo][colNo + col]).XlsWidth;
 
-                chartWidthBack = chartWidthBack - height;
+                chartWidthBack = chartWidthBack - width;
                 chartColSpan++;
                 col++;
             }
@@ -302,11 +302,11 @@ namespace EasyXLSDemoApp.EasyXLSData
             int chartRowSpan = 0;
             while (chartHeightBack > 0)
             {
-                int width = emptyCellHeight;
+                int height = emptyCellHeight;
                 if (rowNo + i < dtStyles.Rows.Count && colNo < dtStyles.Columns.Count)
-                    width = ((CellStyleData)dtStyles.Rows[rowNo + i][0]).XlsHeight;
+                    height = ((CellStyleData)dtStyles.Rows[rowNo + i][0]).XlsHeight;
 
-                chartHeightBack = chartHeightBack - width;
+                chartHeightBack = chartHeightBack - height;
                 chartRowSpan++;
                 i++;
             }
