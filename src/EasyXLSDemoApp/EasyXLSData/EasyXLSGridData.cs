@@ -334,11 +334,10 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                                     if (!excelColumn.IsHiddenColumn())
                                     {
-                                        ExcelCell excCell = (ExcelCell)xlsTable.easy_getCell(rIndex, cIndex);
+                                        ExcelCell excCell = xlsTable.easy_getCell(rIndex, cIndex);
                                         string cellType = excCell.getDataType();
 
-                                        ExcelStyle xlsStyle = new ExcelStyle();
-                                        xlsStyle = excCell.getStyle().Clone();
+                                        ExcelStyle xlsStyle = excCell.getStyle().Clone();
 
                                         string format = xlsStyle.getFormat();
 
@@ -410,9 +409,9 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                                         if (excCondFormatting != null)
                                         {
-                                            for (int cIndex2 = excCondFormatting.ConditionCount(), cIndex3 = 0; cIndex3 < cIndex2; cIndex3++)
+                                            for (int conditionCount = excCondFormatting.ConditionCount(), conditionIndex = 0; conditionIndex < conditionCount; conditionIndex++)
                                             {
-                                                ExcelCondition excCondition = excCondFormatting.getConditionAt(cIndex3);
+                                                ExcelCondition excCondition = excCondFormatting.getConditionAt(conditionIndex);
 
                                                 int conditionType = excCondition.getConditionType();
                                                 int conditionOperator = excCondition.getOperator();
@@ -581,7 +580,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                                             break;
                                                         case CONDITION_EXPRESSION:
                                                             EasyXLSGridFormula gridFormula = new EasyXLSGridFormula();
-                                                            int[] thePosition = gridFormula.getTheRequiredList(rIndex, cIndex, cIndex3, dynamicReferenceList);
+                                                            int[] thePosition = gridFormula.getTheRequiredList(rIndex, cIndex, conditionIndex, dynamicReferenceList);
 
                                                             EasyXLS.Util.List dynamicReferenceFormula = dynamicReferenceList[thePosition];
                                                             string expressionFormula = "";
@@ -1048,22 +1047,22 @@ namespace EasyXLSDemoApp.EasyXLSData
                             }
 
                             #region Apply Format For Specific Cell
-                            CellStyleData tableRow = (CellStyleData)dtStyles.Rows[rowNo + prevNo][cIndex + toReduce];
+                            CellStyleData cellStyleData = (CellStyleData)dtStyles.Rows[rowNo + prevNo][cIndex + toReduce];
 
-                            if (!CellStyleData.IsEmptyStyleCell(tableRow))
+                            if (!CellStyleData.IsEmptyStyleCell(cellStyleData))
                             {
 
                                 #region CellStyleData contains HTML
-                                if (tableRow.HtmlValue != "")
+                                if (cellStyleData.HtmlValue != "")
                                 {
-                                    tableRow.HtmlValue = tableRow.HtmlValue.Replace(" size=", " font-size=");
-                                    grRow.Cells[cIndex].Text = "<div>" + tableRow.HtmlValue + "</div>";
+                                    cellStyleData.HtmlValue = cellStyleData.HtmlValue.Replace(" size=", " font-size=");
+                                    grRow.Cells[cIndex].Text = "<div>" + cellStyleData.HtmlValue + "</div>";
                                 }
 
                                 #endregion
                                 // retain the style
-                                ExcelStyle excStyle1 = tableRow.XlsStyle.Clone();
-                                ExcelComment excComments = tableRow.XlsComments;
+                                ExcelStyle excStyle1 = cellStyleData.XlsStyle.Clone();
+                                ExcelComment excComments = cellStyleData.XlsComments;
                                 #region Verify if the cell contains any ExcelStyle object
                                 if (excStyle1 != null)
                                 {
@@ -1087,16 +1086,16 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                                     if (cIndex + toReduce < dtStyles.Columns.Count)
                                     {
-                                        tableRow = (CellStyleData)dtStyles.Rows[rowNo + prevNo][cIndex + toReduce];
-                                        if (tableRow.XlsStyle != null)
+                                        cellStyleData = (CellStyleData)dtStyles.Rows[rowNo + prevNo][cIndex + toReduce];
+                                        if (cellStyleData.XlsStyle != null)
                                         {
 
-                                            ExcelStyle excStyle = tableRow.XlsStyle.Clone();
-                                            string excDataType = tableRow.XlsDataType;
-                                            int excWidth = tableRow.XlsWidth;
-                                            int excHeight = tableRow.XlsHeight;
-                                            bool formatRed = tableRow.IsFormatRed;
-                                            Color patternColor = tableRow.PatternColor;
+                                            ExcelStyle excStyle = cellStyleData.XlsStyle.Clone();
+                                            string excDataType = cellStyleData.XlsDataType;
+                                            int excWidth = cellStyleData.XlsWidth;
+                                            int excHeight = cellStyleData.XlsHeight;
+                                            bool formatRed = cellStyleData.IsFormatRed;
+                                            Color patternColor = cellStyleData.PatternColor;
                                             string cmStyle = "";
 
                                             ExcelComment comments;
@@ -1106,7 +1105,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                             }
                                             else
                                             {
-                                                comments = tableRow.XlsComments;
+                                                comments = cellStyleData.XlsComments;
                                             }
 
                                             #region Comments Style
@@ -1165,7 +1164,7 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                                             string cssStyle = "<span style='";
                                             double gridViewHeight = grRow.Height.Value;
-                                            if (tableRow.XlsAutoSizeHeight)
+                                            if (cellStyleData.XlsAutoSizeHeight)
                                             {
                                                 gridViewHeight = EasyXLSGridData.MAX_ROW_HEIGHT;
                                                 cssStyle = cssStyle +
@@ -1299,10 +1298,6 @@ namespace EasyXLSDemoApp.EasyXLSData
         /// <param name="grvEasyXLSGrid"></param>
         public DataTable LoadDataTableUsingFile(string pathToFile, GridView grvEasyXLSGrid, DataTable dtCharting)
         {
-            int[] settingDims = ChartData.FindTheLastRowAndColumn(dtCharting);
-            int gridColumnsCount = settingDims[1];
-            int gridRowsCount = settingDims[0];
-
             GetExcelDataTables(pathToFile);
 
             for (int rowIndex = 0; rowIndex < dtCharting.Rows.Count; rowIndex++)
@@ -1312,8 +1307,8 @@ namespace EasyXLSDemoApp.EasyXLSData
                     if (dtCharting.Rows[rowIndex][colIndex].ToString() != "")
                     {
                         ChartData chData = (ChartData)dtCharting.Rows[rowIndex][colIndex];
-                        ((ChartData)dtCharting.Rows[rowIndex][colIndex]).ColSpan = chData.GetChartColSpan(dtStyles, chData.RowPosition, chData.ColPosition, xlsTable);
-                        ((ChartData)dtCharting.Rows[rowIndex][colIndex]).RowSpan = chData.GetChartRowSpan(dtStyles, chData.RowPosition, chData.ColPosition, xlsTable);
+                        chData.ColSpan = chData.GetChartColSpan(dtStyles, chData.RowPosition, chData.ColPosition, xlsTable);
+                        chData.RowSpan = chData.GetChartRowSpan(dtStyles, chData.RowPosition, chData.ColPosition, xlsTable);
                     }
                 }
             }
