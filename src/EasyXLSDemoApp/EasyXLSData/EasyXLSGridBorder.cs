@@ -535,12 +535,12 @@ namespace EasyXLSDemoApp.EasyXLSData
         /*
          *  Very specific Scenarios when border color needs to be changed on the last col / row of the span.
          */
-        private static void CheckLeftCell(GridView grvXLS, GridViewRow grRow, int rowNo, int colIdx, int rowOnGridView, int formatNo, System.Drawing.Color rightColorBorder,
+        private static void CheckLeftCell(GridView grvXLS, GridViewRow grRow, int rowNo, int colIdx, int rowOnGridView, int mergeCellsNo, System.Drawing.Color rightColorBorder,
             String rightBorderStyle, int thisMergeRow, int thisMergeCol, DataTable dtStyles, EasyXLS.Themes.ExcelTheme xlsTheme)
         {
             if (thisMergeRow == 0)
             {
-                ExcelStyle XlsStyleLeft = ((EasyXLSDemoApp.EasyXLSGrid.CellStyleData)(dtStyles.Rows[rowNo + rowOnGridView][colIdx + formatNo - thisMergeCol])).XlsStyle;
+                ExcelStyle XlsStyleLeft = ((EasyXLSDemoApp.EasyXLSGrid.CellStyleData)(dtStyles.Rows[rowNo + rowOnGridView][colIdx + mergeCellsNo - thisMergeCol])).XlsStyle;
                 if (XlsStyleLeft != null)
                 {
 
@@ -562,7 +562,7 @@ namespace EasyXLSDemoApp.EasyXLSData
             }
             else
             {
-                ExcelStyle XlsStyleLeft = ((EasyXLSDemoApp.EasyXLSGrid.CellStyleData)(dtStyles.Rows[rowNo + rowOnGridView][colIdx + formatNo - thisMergeCol])).XlsStyle;
+                ExcelStyle XlsStyleLeft = ((EasyXLSDemoApp.EasyXLSGrid.CellStyleData)(dtStyles.Rows[rowNo + rowOnGridView][colIdx + mergeCellsNo - thisMergeCol])).XlsStyle;
                 if (XlsStyleLeft.getRightStyle_Border() == 0)
                 {
                     if (grRow.Cells.Count  > colIdx)
@@ -581,43 +581,31 @@ namespace EasyXLSDemoApp.EasyXLSData
             }
         }
 
-        private static void CheckTopCell(GridView gridView, int rowNo, int colIdx, int rowOnGridView, int formatNo, 
+        private static void CheckTopCell(GridView gridView, int rowNo, int colIdx, int rowOnGridView, int mergeCellsNo, 
             System.Drawing.Color bottomColorBorder, String bottomBorderStyle, int thisMergeCol, DataTable dtStyles, List<EasyXLSGridData.CellSpan> rowMergedCells, EasyXLS.Themes.ExcelTheme xlsTheme)
         {
-            int offsetColMerged = 0;
-            int gtCol = 0;
-
-
-            int spanC = (rowMergedCells.FindLast(x => x.cellIndex <= colIdx))
+            int columnSpan = (rowMergedCells.FindLast(x => x.cellIndex <= colIdx))
                 .columnSpan;
-            offsetColMerged = (rowMergedCells.FindLast(x => x.cellIndex <= colIdx))
+            int offsetColMerged = (rowMergedCells.FindLast(x => x.cellIndex <= colIdx))
                 .cellIndex;
             if (offsetColMerged < 0 || colIdx > offsetColMerged)
             {
                 offsetColMerged = colIdx;
             }
-            gtCol += offsetColMerged;
 
-            int gtGrvCol = 0;
-            gtGrvCol = formatNo - thisMergeCol;
-
-            int rowSpan = 0;
-            int rowSpanh = 0;
-            rowSpanh = (rowMergedCells.FindLast(x => x.cellIndex <= colIdx)).rowSpan;
-            if (rowSpanh > 0)
-                rowSpanh -= 1;
-            rowSpan = rowSpanh;
+            int rowSpan = (rowMergedCells.FindLast(x => x.cellIndex <= colIdx)).rowSpan;
+            if (rowSpan > 0)
+                rowSpan -= 1;
             rowNo -= rowSpan;
 
-            int calcCol = 0;
-            calcCol = gtCol + (gtGrvCol - spanC);
-            if (calcCol + spanC < dtStyles.Columns.Count && calcCol + spanC >= 0)
+            int calcCol = offsetColMerged + (mergeCellsNo - thisMergeCol - columnSpan);
+            if (calcCol + columnSpan < dtStyles.Columns.Count && calcCol + columnSpan >= 0)
             {
                 if (rowNo + rowOnGridView < dtStyles.Rows.Count)
                 {
                     if (thisMergeCol == 0)
                     {
-                        ExcelStyle XlsStyleBottom = ((EasyXLSDemoApp.EasyXLSGrid.CellStyleData)(dtStyles.Rows[rowNo + rowOnGridView][calcCol + spanC])).XlsStyle;
+                        ExcelStyle XlsStyleBottom = ((EasyXLSDemoApp.EasyXLSGrid.CellStyleData)(dtStyles.Rows[rowNo + rowOnGridView][calcCol + columnSpan])).XlsStyle;
                         if (XlsStyleBottom.getBottomStyle_Border() == 0)
                         {
                             if (gridView.Rows.Count > rowNo)
@@ -648,7 +636,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                         for (int h = thisMergeCol; h >= 0; h--)
                         {
                             ExcelStyle XlsStyleBottom = ((EasyXLSDemoApp.EasyXLSGrid.CellStyleData)
-                                    (dtStyles.Rows[rowNo + rowOnGridView][calcCol + spanC + h])).XlsStyle;
+                                    (dtStyles.Rows[rowNo + rowOnGridView][calcCol + columnSpan + h])).XlsStyle;
                             if (XlsStyleBottom.getBottomStyle_Border() == 0)
                             {
                                 if (gridView.Rows.Count > rowNo)
