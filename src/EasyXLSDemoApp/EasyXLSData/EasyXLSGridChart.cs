@@ -518,8 +518,8 @@ namespace EasyXLSDemoApp.EasyXLSData
                 sheetNameForSeriesName = seriesName.Substring(indexFirstSeriesName, indexSecondSeriesName - indexFirstSeriesName);
                 if (sheetNameForSeriesName.Contains("'"))
                     sheetNameForSeriesName = sheetNameForSeriesName.Replace("'", "");
-                ExcelWorksheet xlsChartSheet = (ExcelWorksheet)excelDoc.easy_getSheet(sheetNameForSeriesName);
-                xlsTable = xlsChartSheet.easy_getExcelTable();
+                ExcelWorksheet xlsWorksheet = (ExcelWorksheet)excelDoc.easy_getSheet(sheetNameForSeriesName);
+                xlsTable = xlsWorksheet.easy_getExcelTable();
 
                 if (seriesName.StartsWith("="))
                     seriesName = seriesName.Remove(0, 1);
@@ -1249,10 +1249,10 @@ namespace EasyXLSDemoApp.EasyXLSData
             xAxis.LineColor = getObjectLineColor(axisLineColorFormat, xlsTheme, -1);
             EasyXLS.Drawings.Formatting.LineStyleFormat axisLineStyleFormat = xlsXAxis.getLineStyleFormat();
             xAxis.LineDashStyle = getChartLineStyle(axisLineStyleFormat.getDashType());
-            xAxis.LineWidth = (int)(System.Web.UI.WebControls.Unit.Point((int)Math.Ceiling(getObjectWidth(
+            xAxis.LineWidth = (int)Math.Ceiling(getObjectWidth(
                 axisLineColorFormat,
                 axisLineStyleFormat,
-                "axis")))).Value; /*case xlAxis*/
+                "axis")); /*case xlAxis*/
 
             //Major Tick Marks
             xAxis.MajorTickMark.TickMarkStyle = getTickMarkStyle(xlsXAxis.getMajorTickMarkType());
@@ -1301,7 +1301,7 @@ namespace EasyXLSDemoApp.EasyXLSData
 
             if (!xlsXAxis.IsAutomaticMinimumValue())
             {
-                xAxis.IsStartedFromZero = (xlsXAxis.getMinimumValue() == 0.0) ? true : false;
+                xAxis.IsStartedFromZero = xlsXAxis.getMinimumValue() == 0.0;
             }
             else
             {
@@ -1617,8 +1617,8 @@ namespace EasyXLSDemoApp.EasyXLSData
             ExcelChart excelChart;
             if (xlsSheet is ExcelWorksheet)
             {
-                ExcelWorksheet xlsChartSheet = (ExcelWorksheet)xlsSheet;
-                excelChart = xlsChartSheet.easy_getChartAt(chartIndex);
+                ExcelWorksheet xlsWorksheet = (ExcelWorksheet)xlsSheet;
+                excelChart = xlsWorksheet.easy_getChartAt(chartIndex);
             }
             else 
             {
@@ -1699,10 +1699,10 @@ namespace EasyXLSDemoApp.EasyXLSData
             if (!titleFontFormat.IsAutomaticFontStyle())
                 fontStyleWeb = fontStyle;
 
-            Font titleFontFormat_ = new Font(getObjectFontName(titleFontFormat, xlTheme), fontSize, fontStyleWeb);
+            Font titleFont = new Font(getObjectFontName(titleFontFormat, xlTheme), fontSize, fontStyleWeb);
 
             webChartTitle.ForeColor = getObjectForegroundColor(titleFontFormat, xlTheme);
-            webChartTitle.Font = titleFontFormat_;
+            webChartTitle.Font = titleFont;
 
             EasyXLS.Drawings.Formatting.FillFormat titleFillFormat = titleDrawingObject.getFillFormat();
             webChartTitle.BackColor = getObjectBackColor(titleFillFormat, xlTheme, -1);
@@ -1715,58 +1715,56 @@ namespace EasyXLSDemoApp.EasyXLSData
             #endregion
 
             #region 3D properties for the chartArea
-            ChartArea3DStyle webChartArea_3D_style = new ChartArea3DStyle(webChartArea);
-            webChartArea_3D_style.Enable3D = !excelChart.easy_Use3DPerspective();
+            ChartArea3DStyle webChartArea3DStyle = new ChartArea3DStyle(webChartArea);
+            webChartArea3DStyle.Enable3D = !excelChart.easy_Use3DPerspective();
 
             if (Is3DChart(chartType))
             {
-                webChartArea_3D_style.Perspective = (excelChart.easy_get3DPerspective() / 2);
-                webChartArea_3D_style.Inclination = excelChart.easy_get3DElevation();
-                webChartArea_3D_style.Rotation = excelChart.easy_get3DRotation();
+                webChartArea3DStyle.Perspective = (excelChart.easy_get3DPerspective() / 2);
+                webChartArea3DStyle.Inclination = excelChart.easy_get3DElevation();
+                webChartArea3DStyle.Rotation = excelChart.easy_get3DRotation();
 
-                webChartArea_3D_style.Enable3D = true;
-                webChartArea_3D_style.IsClustered = false;
-                webChartArea_3D_style.IsRightAngleAxes = !excelChart.easy_Use3DPerspective();
+                webChartArea3DStyle.Enable3D = true;
+                webChartArea3DStyle.IsClustered = false;
+                webChartArea3DStyle.IsRightAngleAxes = !excelChart.easy_Use3DPerspective();
             }
             else
             {
-                webChartArea_3D_style.IsClustered = true;
+                webChartArea3DStyle.IsClustered = true;
             }
             
             if (IsClusteredChart(chartType))
             {
-                webChartArea_3D_style.IsClustered = true;
+                webChartArea3DStyle.IsClustered = true;
             }
             
-            webChartArea_3D_style.LightStyle = LightStyle.Simplistic;
+            webChartArea3DStyle.LightStyle = LightStyle.Simplistic;
 
             if (!IsPieChart(chartType) || IsDoughnutChart(chartType))
             {
-                webChartArea_3D_style.PointGapDepth = excelChart.easy_getSeriesGap();
+                webChartArea3DStyle.PointGapDepth = excelChart.easy_getSeriesGap();
             }
             else
             {
-                webChartArea_3D_style.Perspective = excelChart.easy_get3DPerspective();
-                webChartArea_3D_style.Inclination = excelChart.easy_get3DElevation() * 2;
-                webChartArea_3D_style.Rotation = excelChart.easy_get3DRotation();
+                webChartArea3DStyle.Perspective = excelChart.easy_get3DPerspective();
+                webChartArea3DStyle.Inclination = excelChart.easy_get3DElevation() * 2;
+                webChartArea3DStyle.Rotation = excelChart.easy_get3DRotation();
             }
 
-            webChartArea.Area3DStyle = webChartArea_3D_style;
+            webChartArea.Area3DStyle = webChartArea3DStyle;
             #endregion
 
             #region xAxis
             // configure XAxis
             ExcelAxis xlsXAxis = excelChart.easy_getCategoryXAxis(); // treated as a category axis in System.Web.DataVisualization.Charting
-            Axis xAxis = new Axis();
-            xAxis = configureXAxis(xlsXAxis, chartType, excelChartArea, excelChart, xlTheme);
+            Axis xAxis = configureXAxis(xlsXAxis, chartType, excelChartArea, excelChart, xlTheme);
 
             webChartArea.AxisX = xAxis;
             #endregion xAxis
 
             #region yAxis
             ExcelAxis xlsYAxis = excelChart.easy_getValueYAxis(); // treated as a value axis in System.Web.DataVisualization.Charting
-            Axis yAxis = new Axis();
-            yAxis = configureYAxis(xlsYAxis, chartType, excelChartArea, excelChart, xlTheme);
+            Axis yAxis = configureYAxis(xlsYAxis, chartType, excelChartArea, excelChart, xlTheme);
             webChartArea.AxisY = yAxis;
             #endregion yAxis
 
@@ -1818,8 +1816,8 @@ namespace EasyXLSDemoApp.EasyXLSData
                 if (sheetNameForCategories.Contains("'"))
                     sheetNameForCategories = sheetNameForCategories.Replace("'", "");
 
-                ExcelWorksheet xlsChartSheet = (ExcelWorksheet)excelDoc.easy_getSheet(sheetNameForCategories);
-                xlsTable = xlsChartSheet.easy_getExcelTable();
+                ExcelWorksheet xlsWorksheet = (ExcelWorksheet)excelDoc.easy_getSheet(sheetNameForCategories);
+                xlsTable = xlsWorksheet.easy_getExcelTable();
 
                 if (categoriesFormula.StartsWith("="))
                     categoriesFormula = categoriesFormula.Remove(0, 1);
@@ -1975,7 +1973,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                     }
                     if (ii + 1 == excelChart.SeriesCount())
                     {
-                        int y_AxisInterval = 0;
+                        int yAxisInterval = 0;
 
                         if (xlsYAxis.IsAutomaticMajorUnit())
                         {
@@ -1992,30 +1990,30 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                             double height = excelChart.getHeight();
                             int noOfPartsOnY = (int)(Math.Floor((height / AXIS_LABEL_SPACE_PX)));
-                            y_AxisInterval = (int)maxRowValue / noOfPartsOnY; // comes automatically
-                            int yAxisInterval_ = y_AxisInterval;
-                            int lastDigit = 0;
+                            yAxisInterval = (int)maxRowValue / noOfPartsOnY; // comes automatically
+                            int intervalDigits = yAxisInterval;
+                            int leadingDigit = 0;
                             int mulPow = 1;
-                            while (yAxisInterval_ > 0)
+                            while (intervalDigits > 0)
                             {
                                 mulPow *= 10;
-                                lastDigit = yAxisInterval_ % 10;
-                                yAxisInterval_ /= 10;
+                                leadingDigit = intervalDigits % 10;
+                                intervalDigits /= 10;
                             }
                             mulPow /= 10;
                             for (int j = 0; j < 3; j++)
                             {
-                                if (lastDigit >= 5)
+                                if (leadingDigit >= 5)
                                 {
-                                    y_AxisInterval = automaticInterval[0] * mulPow * 10; break;
+                                    yAxisInterval = automaticInterval[0] * mulPow * 10; break;
                                 }
-                                if (lastDigit < automaticInterval[j])
+                                if (leadingDigit < automaticInterval[j])
                                 {
-                                    y_AxisInterval = automaticInterval[j] * mulPow; break;
+                                    yAxisInterval = automaticInterval[j] * mulPow; break;
                                 }
                             }
 
-                            yAxis.Interval = y_AxisInterval;
+                            yAxis.Interval = yAxisInterval;
                         }
 
                         if (xlsYAxis.IsAutomaticMaximumValue())
@@ -2029,7 +2027,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                 yAxis.Maximum = maxRowValue + yAxis.Interval;
                             }
                         }
-                        if (y_AxisInterval == 0 && xlsYAxis.IsAutomaticMajorUnit())
+                        if (yAxisInterval == 0 && xlsYAxis.IsAutomaticMajorUnit())
                         {
                             yAxis.IsStartedFromZero = true;
                             yAxis.Minimum = 0;
@@ -2079,8 +2077,8 @@ namespace EasyXLSDemoApp.EasyXLSData
                 // Series Line Format
                 EasyXLS.Drawings.Formatting.LineStyleFormat seriesLineStyle = xlSeries.getLineStyleFormat();
                 serie.BorderDashStyle = getChartLineStyle(seriesLineStyle.getDashType());
-                serie.BorderWidth = (int)(System.Web.UI.WebControls.Unit.Point((int)Math.Ceiling(
-                    getObjectWidth(seriesLineColorFormat, seriesLineStyle, "border")))).Value;
+                serie.BorderWidth = (int)Math.Ceiling(
+                    getObjectWidth(seriesLineColorFormat, seriesLineStyle, "border"));
                 serie.BorderColor = (seriesLineColor.IsEmpty) ? seriesBackColor : seriesLineColor;
 
                 if (IsCylinderChart(chartType))
@@ -2094,10 +2092,10 @@ namespace EasyXLSDemoApp.EasyXLSData
                 {
                     serie.BorderColor = (seriesBackColor.IsEmpty) ? seriesLineColor : seriesBackColor;
                     serie.Color = (seriesBackColor.IsEmpty) ? seriesLineColor : seriesBackColor;
-                    serie.BorderWidth = (int)(System.Web.UI.WebControls.Unit.Point((int)Math.Ceiling(getObjectWidth(
+                    serie.BorderWidth = (int)Math.Ceiling(getObjectWidth(
                         seriesLineColorFormat,
                         seriesLineStyle,
-                        "series")))).Value;
+                        "series"));
                 }
 
 
@@ -2120,7 +2118,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                     serie.MarkerColor = seriesLineColor;
                 }
 
-                if (!webChartArea_3D_style.Enable3D)
+                if (!webChartArea3DStyle.Enable3D)
                 {
                     serie["PointWidth"] = getPointWidthByGap(excelChart.easy_getSeriesGap()).ToString();
                 }
@@ -2277,7 +2275,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                     PieCollector.CollectedType = CollectedType;
                     PieCollector.CollectedValue = noOfWedgesSecondChart;
                     PieCollector.ShowCollectedDataAsOneSlice = true;
-                    float secondPosition = (float)(0.7);
+                    float secondPosition = 0.7f;
                     PieCollector.SupplementedAreaSizeRatio = secondPosition;
                     PieCollector.ChartAreaPosition = new RectangleF(2, 2, 68, 100);
                     PieCollector.ShowSmallSegmentsAsSupplementalPie(serie.Name);
@@ -2327,12 +2325,12 @@ namespace EasyXLSDemoApp.EasyXLSData
             {
                 webChart.Series.Add("Stock");
                 webChart.Series["Stock"].ChartType = SeriesChartType.Stock;
-                Array volymData = new double[volumeData[0].Length];
+                Array volumeSeriesData = new double[volumeData[0].Length];
 
                 int seriesOffset = 0;
                 if (chartType == InteropObjects.xlChartType.xlStockVHLC || chartType == InteropObjects.xlChartType.xlStockVOHLC)
                 {
-                    volymData = volumeData[0];
+                    volumeSeriesData = volumeData[0];
                     seriesOffset = 1;
                 }
                 int openDataMinus = 0;
@@ -2349,18 +2347,14 @@ namespace EasyXLSDemoApp.EasyXLSData
                 {
                     point[0] = volumeData[seriesOffset + openDataMinus];
                 }
-                point[1] = new double[volumeData[1 + seriesOffset + openDataMinus].Length];
                 point[1] = volumeData[1 + seriesOffset + openDataMinus];
-                point[2] = new double[volumeData[2 + seriesOffset + openDataMinus].Length];
                 point[2] = volumeData[2 + seriesOffset + openDataMinus];
-                point[3] = new double[volumeData[3 + seriesOffset + openDataMinus].Length];
                 point[3] = volumeData[3 + seriesOffset + openDataMinus];
 
                 // For Candle Stick Min Will be Low Or Min
                 // For Candle Stick Max Will be High Or Max
                 // So - Swap...
-                Array temp = new double[volumeData[0].Length];
-                temp = point[0];
+                Array temp = point[0];
                 point[0] = point[2];
                 point[2] = temp;
 
@@ -2397,7 +2391,7 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                     webChart.Series.Add("Volume");
                     webChart.Series["Volume"].ChartType = SeriesChartType.Column;
-                    webChart.Series["Volume"].Points.DataBindY(new IEnumerable[] { volymData });
+                    webChart.Series["Volume"].Points.DataBindY(new IEnumerable[] { volumeSeriesData });
                     Color color = getObjectBackColor(xlSeries.getFillFormat(), xlTheme, 0);
                     webChart.Series["Volume"].Color = Color.FromArgb(100, color.R, color.G, color.B);
                 }
@@ -2412,7 +2406,7 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                     webChart.Series.Add("Volume");
                     webChart.Series["Volume"].ChartType = SeriesChartType.Column;
-                    webChart.Series["Volume"].Points.DataBindY(new IEnumerable[] { volymData });
+                    webChart.Series["Volume"].Points.DataBindY(new IEnumerable[] { volumeSeriesData });
                     Color color = getObjectBackColor(xlSeries.getFillFormat(), xlTheme, 0);
                     webChart.Series["Volume"].Color = Color.FromArgb(100, color.R, color.G, color.B);
                 }
@@ -2670,9 +2664,9 @@ namespace EasyXLSDemoApp.EasyXLSData
                         System.Drawing.Image img = (System.Drawing.Image)converter.ConvertFrom(image);
 
                         int widthImage = objExcelImage.getWidth();
-                        int heigthImage = objExcelImage.getHeight();
+                        int heightImage = objExcelImage.getHeight();
 
-                        Bitmap b = new Bitmap(img, widthImage, heigthImage);
+                        Bitmap b = new Bitmap(img, widthImage, heightImage);
 
                         availableImageNames[l] = DateTime.Now.ToString("yyyyMMddHHmmssfff");
 
@@ -2706,10 +2700,10 @@ namespace EasyXLSDemoApp.EasyXLSData
 
                 int[] leftCornerCoordinate = EasyXLS.Util.FormulaParser.get2DCellElements(LeftCornerCellReference);
                 int[] rightCornerCoordinate = EasyXLS.Util.FormulaParser.get2DCellElements(RightCornerCellReference);
-                int minCol = int.Parse(leftCornerCoordinate[0].ToString());
-                int minRow = int.Parse(leftCornerCoordinate[1].ToString());
-                int maxCol = int.Parse(rightCornerCoordinate[0].ToString());
-                int maxRow = int.Parse(rightCornerCoordinate[1].ToString());
+                int minCol = leftCornerCoordinate[0];
+                int minRow = leftCornerCoordinate[1];
+                int maxCol = rightCornerCoordinate[0];
+                int maxRow = rightCornerCoordinate[1];
 
                 // testing the position of each chart
                 for (int i = 0; i < chartCount; i++)
@@ -2752,12 +2746,12 @@ namespace EasyXLSDemoApp.EasyXLSData
                 for (int i = 0; i < imageCount; i++)
                 {
                     int isChart = 0;
-                    EasyXLS.Drawings.ExcelImage objChart = xlWorksheet.easy_getImageAt(i);
+                    EasyXLS.Drawings.ExcelImage objImage = xlWorksheet.easy_getImageAt(i);
                     int finalCol = 0;
                     int finalRow = 0;
 
-                    int leftCornerCol = objChart.getLeftUpperCornerColumn();
-                    int leftCornerRow = objChart.getLeftUpperCornerRow();
+                    int leftCornerCol = objImage.getLeftUpperCornerColumn();
+                    int leftCornerRow = objImage.getLeftUpperCornerRow();
 
                     var excelChartCol = xlTable.ColumnCount() > leftCornerCol ? xlTable.easy_getColumnAt(leftCornerCol) : null;
                     var excelChartRow = xlTable.RowCount() > leftCornerRow ? xlTable.easy_getRowAt(leftCornerRow) : null;
@@ -2774,8 +2768,8 @@ namespace EasyXLSDemoApp.EasyXLSData
                     }
                     else cellWidth = emptyCellWidth;
 
-                    double offsetHor = objChart.getHorizontalOffset() * 100.0 / cellWidth;
-                    double offsetVer = objChart.getVerticalOffset() * 100.0 / cellHeight;
+                    double offsetHor = objImage.getHorizontalOffset() * 100.0 / cellWidth;
+                    double offsetVer = objImage.getVerticalOffset() * 100.0 / cellHeight;
 
                     if (offsetHor > 50) finalCol = leftCornerCol + 1; else finalCol = leftCornerCol;
                     if (offsetVer > 50) finalRow = leftCornerRow + 1; else finalRow = leftCornerRow;
@@ -2790,17 +2784,17 @@ namespace EasyXLSDemoApp.EasyXLSData
                 #region Print
                 // ----------------------- Print information -----------------------
 
-                Dictionary<int, int[]> chartsIndex_startCol_startRow_ = new Dictionary<int, int[]>();
+                Dictionary<int, int[]> sortedChartsIndex_startCol_startRow = new Dictionary<int, int[]>();
                 while (chartsIndex_startCol_startRow.Count > 0)
                 {
                     int minPos = GetTheMinimumPosition(chartsIndex_startCol_startRow);
                     chartPosition.Add(minPos);
-                    chartsIndex_startCol_startRow_.Add(minPos, chartsIndex_startCol_startRow[minPos]);
+                    sortedChartsIndex_startCol_startRow.Add(minPos, chartsIndex_startCol_startRow[minPos]);
                     chartsIndex_startCol_startRow.Remove(minPos);
                 }
 
-                int common_max_row_col = -1;
-                int Total_Columns = 0;
+                int previousMinPos = -1;
+                int columnIndex = 0;
 
                 DataRow objRow = result.NewRow();
                 foreach (int minPos in chartPosition)
@@ -2813,21 +2807,21 @@ namespace EasyXLSDemoApp.EasyXLSData
                         chartFromSheet = chartsFromSheet.Key;
                     }
 
-                    if (common_max_row_col != -1)
+                    if (previousMinPos != -1)
                     {
-                        if (chartsIndex_startCol_startRow_[minPos][1] == chartsIndex_startCol_startRow_[common_max_row_col][1])
+                        if (sortedChartsIndex_startCol_startRow[minPos][1] == sortedChartsIndex_startCol_startRow[previousMinPos][1])
                         {
-                            Total_Columns = Total_Columns + 1;
+                            columnIndex = columnIndex + 1;
                         }
                         else
                         {
                             objRow = result.NewRow();
-                            Total_Columns = 0;
+                            columnIndex = 0;
                         }
                     }
-                    if (!result.Columns.Contains("PictureURL" + Total_Columns))
+                    if (!result.Columns.Contains("PictureURL" + columnIndex))
                     {
-                        result.Columns.Add("PictureURL" + Total_Columns, typeof(ChartData));
+                        result.Columns.Add("PictureURL" + columnIndex, typeof(ChartData));
                     }
 
                     ChartData chartInformation = null;
@@ -2836,23 +2830,23 @@ namespace EasyXLSDemoApp.EasyXLSData
                     {
                         string timeChart = chartsFromSheet.Value;
                         chartInformation = new ChartData("../EasyXLSChartFiles/" + UserSession + "/Chart" + minPos + "_" + timeChart + ".png",
-                            chartsIndex_startCol_startRow_[minPos][1], chartsIndex_startCol_startRow_[minPos][0],
+                            sortedChartsIndex_startCol_startRow[minPos][1], sortedChartsIndex_startCol_startRow[minPos][0],
                             chartFromSheet.Width.Value, chartFromSheet.Height.Value);
                     }
                     else
                     {
                         chartInformation = new ChartData("../EasyXLSImage/" + UserSession + "/Image" + (minPos - chartCount) + "_" + availableImageNames[minPos - chartCount] + ".png",
-                            chartsIndex_startCol_startRow_[minPos][1], chartsIndex_startCol_startRow_[minPos][0],
+                            sortedChartsIndex_startCol_startRow[minPos][1], sortedChartsIndex_startCol_startRow[minPos][0],
                             sizeArrayW[minPos - chartCount], sizeArrayH[minPos - chartCount]);
                     }
-                    objRow["PictureURL" + Total_Columns] = chartInformation;
+                    objRow["PictureURL" + columnIndex] = chartInformation;
 
-                    if (common_max_row_col == -1 || chartsIndex_startCol_startRow_[minPos][1] != chartsIndex_startCol_startRow_[common_max_row_col][1])
+                    if (previousMinPos == -1 || sortedChartsIndex_startCol_startRow[minPos][1] != sortedChartsIndex_startCol_startRow[previousMinPos][1])
                     {
                         result.Rows.Add(objRow);
                     }
 
-                    common_max_row_col = minPos;
+                    previousMinPos = minPos;
                 }
                 #endregion
             }
@@ -2862,9 +2856,9 @@ namespace EasyXLSDemoApp.EasyXLSData
                 var chartsFromSheet = getChartFromSheet(0, document, sheetNo, isDashboard);
 
                 Chart chartFromSheet = chartsFromSheet.Key;
-                string timeChartFormSheet = chartsFromSheet.Value;
+                string timeChartFromSheet = chartsFromSheet.Value;
 
-                ChartData chartFromSheetData = new ChartData("../EasyXLSChartFiles/" + UserSession + "/Chart0_" + timeChartFormSheet + ".png", 0, 0,
+                ChartData chartFromSheetData = new ChartData("../EasyXLSChartFiles/" + UserSession + "/Chart0_" + timeChartFromSheet + ".png", 0, 0,
                     chartFromSheet.Width.Value, chartFromSheet.Height.Value);
 
                 DataRow objRow = result.NewRow();
