@@ -163,7 +163,7 @@ namespace EasyXLSDemoApp.EasyXLSData
         /// <returns></returns>
         public ExcelDocument getExcelDocument(string pathToFile)
         {
-            ExcelDocument xls = new ExcelDocument();
+            ExcelDocument xls;
             ExcelDocument xlsSaxDocument = new ExcelDocument();
             ExcelDocument xlsxSaxDocument = new ExcelDocument();
             bool isXlsx = false;
@@ -1067,7 +1067,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                 if (excStyle1 != null)
                                 {
                                     int spannedCols = 0;
-                                    Int32[] cSpan = new Int32[2];
+                                    Int32[] cSpan;
                                     Int32[] total = new Int32[2];
 
                                     do
@@ -1145,7 +1145,7 @@ namespace EasyXLSDemoApp.EasyXLSData
                                             }
                                             #endregion
 
-                                            ExcelStyle excStyle2 = new ExcelStyle();
+                                            ExcelStyle excStyle2;
                                             if (drIndex > 0)
                                             {
                                                 excStyle2 = excStyle.Clone();
