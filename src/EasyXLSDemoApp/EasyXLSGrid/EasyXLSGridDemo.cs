@@ -104,7 +104,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                     isPrinting = Int32.Parse(Request.QueryString["Print"]);
 
                 if (Request.QueryString["FileName"] != null)
-                    isFileName = Server.MapPath("~/EasyXLSFile/" + Session.SessionID + "/" + System.IO.Path.GetFileName(Request.QueryString["FileName"]));
+                    isFileName = SessionFilePath(Request.QueryString["FileName"]);
 
                 if (Request.QueryString["SheetNumber"] != null)
                     isSheetNumber = Int32.Parse(Request.QueryString["SheetNumber"]);
@@ -159,7 +159,7 @@ namespace EasyXLSDemoApp.EasyXLSGrid
                     isDashboard = true;
                 divPager.Visible = true;
 
-                filePath = isPrinting == 1 ? isFileName : Server.MapPath("~/EasyXLSFile/" + Session.SessionID + "/" + System.IO.Path.GetFileName(hidFileName.Value));
+                filePath = isPrinting == 1 ? isFileName : SessionFilePath(hidFileName.Value);
                 if ((filePath.Substring(filePath.LastIndexOf(".") + 1) != "xls") &&
                         (filePath.Substring(filePath.LastIndexOf(".") + 1) != "xlsx"))
                 {
@@ -337,6 +337,16 @@ namespace EasyXLSDemoApp.EasyXLSGrid
         #endregion
 
         #region Utility Methods
+
+        /// <summary>
+        /// This method returns the server path of the named file in the current session's EasyXLSFile folder: only the file name counts, never a folder.
+        /// </summary>
+        /// <param name="fileName">the file's name or path, as the query string or the hidden field holds it.</param>
+        /// <returns>the file's path on the server.</returns>
+        private string SessionFilePath(string fileName)
+        {
+            return Server.MapPath("~/EasyXLSFile/" + Session.SessionID + "/" + System.IO.Path.GetFileName(fileName));
+        }
 
         /// <summary>
         /// Function that mocing the file url into the openning location (server EasyXLSFile folder).
