@@ -177,21 +177,14 @@ namespace EasyXLSDemoApp.EasyXLSData
 
             isXLSXFile = false;
             //test if the document is an XLS or XLSX one. Apropriate functions will be called in each case: easy_IsExcel, easy_LoadXLSFile, easy_LoadXLSXFile
-            try
+            if (xlsBook.easy_IsExcel(pathToFile))
             {
-                if (xlsBook.easy_IsExcel(pathToFile))
-                {
-                    xlsBook.easy_LoadXLSFile(pathToFile);
-                }
-                else
-                {
-                    isXLSXFile = true;
-                    xlsxBook.easy_LoadXLSXFile(pathToFile);
-                }
+                xlsBook.easy_LoadXLSFile(pathToFile);
             }
-            catch (Exception)
+            else
             {
-                throw;
+                isXLSXFile = true;
+                xlsxBook.easy_LoadXLSXFile(pathToFile);
             }
             if (isXLSXFile)
                 xlsBook = xlsxBook;
